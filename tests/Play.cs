@@ -30,11 +30,19 @@ public static class Play
 	public static void Do(params string[] commands)
 	{
 		foreach (string c in commands) Engine.Frames(Runner.Do(c));
+		NoErrors();
+	}
+
+	/// <summary>Fails when a script has thrown, as the device's log would show.</summary>
+	public static void NoErrors()
+	{
+		if (Engine.Errors.Count > 0) throw new System.Exception("a script threw", Engine.Errors[0]);
 	}
 
 	/// <summary>What `look` prints now.</summary>
 	public static string Look()
 	{
+		NoErrors();
 		Output.GetStringBuilder().Clear();
 		Runner.Look();
 		return Output.ToString();

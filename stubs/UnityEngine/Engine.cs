@@ -31,6 +31,8 @@ namespace UnityEngine
 		/// <summary>Raised when a scene is asked for that the build does not hold.</summary>
 		public static event Action<string> SceneMissing;
 		public static bool QuitRequested { get; internal set; }
+		/// <summary>The exceptions that scripts have thrown since the last Reset.</summary>
+		public static readonly List<Exception> Errors = new List<Exception>();
 
 		/// <summary>Every live GameObject, in creation order.</summary>
 		public static IReadOnlyList<GameObject> Objects => objects;
@@ -47,6 +49,7 @@ namespace UnityEngine
 			fixedAccumulator = 0;
 			loadedLevel = -1;
 			QuitRequested = false;
+			Errors.Clear();
 			Time.Reset();
 			Input.Reset();
 			PlayerPrefs.Reload();
@@ -169,7 +172,14 @@ namespace UnityEngine
 		static void RunCoroutines(MonoBehaviour b)
 		{
 			foreach (var co in b.coroutines.ToArray())
-				if (b.coroutines.Contains(co) && !co.routine.MoveNext()) b.coroutines.Remove(co);
+				if (b.coroutines.Contains(co) && !Step(co.routine)) b.coroutines.Remove(co);
+		}
+
+		/// <summary>Runs a coroutine on to its next yield; false once it has ended or thrown.</summary>
+		internal static bool Step(IEnumerator routine)
+		{
+			try { return routine.MoveNext(); }
+			catch (Exception e) { Errors.Add(e); Debug.Log(e); return false; }
 		}
 
 		internal static void Wake(Behaviour b)
@@ -236,8 +246,14 @@ namespace UnityEngine
 		{
 			MethodInfo m = Find(target.GetType(), name);
 			if (m == null) return null;
+			// As in the engine, a script's exception is logged and the frame goes on.
 			try { return m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null); }
-			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
+			catch (TargetInvocationException e)
+			{
+				Errors.Add(e.InnerException);
+				Debug.Log(e.InnerException);
+				return null;
+			}
 		}
 
 		internal static void Send(Behaviour b, string name, object arg = null) { if (!b.destroyed) Call(b, name, arg); }

@@ -139,7 +139,7 @@ namespace UnityEngine
 		Coroutine StartCoroutine(IEnumerator routine, string methodName)
 		{
 			// The first part runs at once, up to its first yield.
-			if (routine.MoveNext()) coroutines.Add((methodName, routine));
+			if (Engine.Step(routine)) coroutines.Add((methodName, routine));
 			return new Coroutine();
 		}
 
