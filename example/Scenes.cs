@@ -18,6 +18,9 @@ public static class Scenes
 	public static readonly Dictionary<int, Action> Builders = new Dictionary<int, Action>
 	{
 		[0] = StartScene,
+		[3] = () => RaceScene.Level(1), [4] = () => RaceScene.Level(2), [7] = () => RaceScene.Level(5), [8] = () => RaceScene.Level(6),
+		[11] = () => RaceScene.Level(9), [12] = () => RaceScene.Level(10), [15] = () => RaceScene.Level(13), [16] = () => RaceScene.Level(14),
+		[19] = () => RaceScene.Quick(1), [20] = () => RaceScene.Quick(2), [21] = () => RaceScene.Quick(3), [22] = () => RaceScene.Quick(4),
 	};
 
 	public static void Register()
