@@ -41,7 +41,8 @@ namespace GooglePlayGames.OurUtils
 			for (int n = queue.Count; n > 0 && queue.TryDequeue(out Action action); n--)
 			{
 				try { action(); }
-				catch (Exception e) { Debug.Log(e); }
+				// As the engine does with a script's exception: logged, and the frame goes on.
+				catch (Exception e) { Engine.Errors.Add(e); Debug.Log(e); }
 			}
 		}
 

@@ -316,10 +316,10 @@ namespace GooglePlayGames.Android
 
 			Socket Listen()
 			{
+				// No ReuseAddress: with it, two copies that start at once could both listen on the port.
 				var listening = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 				try
 				{
-					listening.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 					listening.Bind(new IPEndPoint(IPAddress.Loopback, port));
 					listening.Listen(4);
 					while (!closed)
