@@ -23,11 +23,12 @@ namespace UnityEngine
 		/// <summary>Destroys a GameObject (with its children) or a component at the end of the frame, or t seconds later.</summary>
 		public static void Destroy(Object obj, float t = 0) => Engine.Destroy(obj, t);
 
-		/// <summary>Keeps the object's root through scene loads.</summary>
+		/// <summary>Keeps a root object, with its children, through scene loads; as in the engine, a child is not kept.</summary>
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go) go.transform.root.gameObject.keep = true;
+			if (go && go.transform.parent == null) go.keep = true;
+			else Debug.Log("DontDestroyOnLoad only works for root GameObjects");
 		}
 	}
 
