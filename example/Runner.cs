@@ -81,11 +81,13 @@ public class Runner
 	/// <summary>Two fingers move d pixels apart (together when negative) over one frame.</summary>
 	static void Pinch(float d)
 	{
+		// The fingers end 600 pixels apart, plus d when they move apart.
 		Vector2 c = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		float half = 300 + Math.Max(d, 0) / 2;
 		Input.SetTouches(new[]
 		{
-			new Touch { fingerId = 0, position = c - new Vector2(100 + d / 2, 0), deltaPosition = new Vector2(-d / 2, 0), phase = TouchPhase.Moved },
-			new Touch { fingerId = 1, position = c + new Vector2(100 + d / 2, 0), deltaPosition = new Vector2(d / 2, 0), phase = TouchPhase.Moved },
+			new Touch { fingerId = 0, position = c - new Vector2(half, 0), deltaPosition = new Vector2(-d / 2, 0), phase = TouchPhase.Moved },
+			new Touch { fingerId = 1, position = c + new Vector2(half, 0), deltaPosition = new Vector2(d / 2, 0), phase = TouchPhase.Moved },
 		}, true);
 	}
 
