@@ -9,13 +9,13 @@ public static class RaceScene
 	public static readonly string[] Names = { "You", "Blaze", "Nitro", "Viper", "Ghost", "Rook" };
 	// The AI cars' own tuning: MaxSpeed and accel, one per slot; two outrun the first-run car.
 	public static readonly float[,] Ai = { { 62, 0.3f }, { 60, 0.3f }, { 50, 0.3f }, { 48, 0.3f }, { 46, 0.3f } };
-	public const float AiSteer = 10, AiMaxSteer = 8, AiDistFromPath = 12;
+	public const float AiSteer = 20, AiMaxSteer = 16, AiDistFromPath = 15;
 
 	/// <summary>Story race level n.</summary>
-	public static void Level(int n) => Scene<RacemanagerMain, CarCustomScript, UserControl, AIcontrol, TargetCameraHelper>(n, "Level" + n, "Level" + (n + 1), null);
+	public static void Level(int n) => Scene<RacemanagerMain, CarCustomScript, UserControl, AIcontrol, TargetCameraHelper>(n, "Level" + n, "Level" + (n + 1), 0, null);
 
-	/// <summary>Quick race of difficulty n (1 easy to 4 very hard).</summary>
-	public static void Quick(int n) => Scene<QuickRacemanger, QuickCarCustomSCript, QuickUserControl, QuickAIControl, TargetHelperQuick>(n, null, null, QuickBodies);
+	/// <summary>Quick race of difficulty n (1 easy to 4 very hard): the AI cars are 5 faster a step.</summary>
+	public static void Quick(int n) => Scene<QuickRacemanger, QuickCarCustomSCript, QuickUserControl, QuickAIControl, TargetHelperQuick>(n, null, null, 5 * (n - 1), QuickBodies);
 
 	static void QuickBodies(Track.Car c, QuickCarCustomSCript s, QuickUserControl u)
 	{
@@ -26,7 +26,7 @@ public static class RaceScene
 		u.cockpitCam = b.cockpits;
 	}
 
-	static void Scene<TManager, TCar, TUser, TAi, TTarget>(int level, string status, string next, Action<Track.Car, TCar, TUser> extra)
+	static void Scene<TManager, TCar, TUser, TAi, TTarget>(int level, string status, string next, float faster, Action<Track.Car, TCar, TUser> extra)
 		where TManager : MonoBehaviour, new() where TCar : MonoBehaviour, new() where TUser : MonoBehaviour, new()
 		where TAi : MonoBehaviour, new() where TTarget : MonoBehaviour, new()
 	{
@@ -51,7 +51,7 @@ public static class RaceScene
 		for (int i = 0; i < 5; i++)
 		{
 			Track.Car c = Track.NewCar("AICar" + (i + 1), t, i + 1, false);
-			c.Script<TCar>(true, Ai[i, 0], Ai[i, 1], 0.1f, 0.3f, AiSteer, AiSteer);
+			c.Script<TCar>(true, Ai[i, 0] + faster, Ai[i, 1], 0.1f, 0.3f, AiSteer, AiSteer);
 			SetAi(c.go.With<TAi>(a => a.enabled = false), t, manager, ranking, i + 1, t.slotPath[i + 1]);
 			ais[i] = c.go;
 		}

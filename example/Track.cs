@@ -34,7 +34,7 @@ public static class Track
 	}
 
 	/// <summary>Degrees past the lap line of the AI cars' slots, one behind another, the first the farthest on.</summary>
-	public static float[] AiSlots = { 104, 97, 90, 83, 76 };
+	public static float[] AiSlots = { 110, 100, 90, 80, 70 };
 
 	public static Loop NewLoop()
 	{
