@@ -7,9 +7,6 @@ using UnityEngine.UI;
 public static class RaceScene
 {
 	public static readonly string[] Names = { "You", "Blaze", "Nitro", "Viper", "Ghost", "Rook" };
-	// The AI cars' own tuning: MaxSpeed and accel, one per slot; two outrun the first-run car.
-	public static readonly float[,] Ai = { { 62, 0.3f }, { 60, 0.3f }, { 50, 0.3f }, { 48, 0.3f }, { 46, 0.3f } };
-	public const float AiSteer = 20, AiMaxSteer = 16, AiDistFromPath = 15;
 
 	/// <summary>Story race level n.</summary>
 	public static void Level(int n) => Scene<RacemanagerMain, CarCustomScript, UserControl, AIcontrol, TargetCameraHelper>(n, "Level" + n, "Level" + (n + 1), 0, null);
@@ -39,11 +36,10 @@ public static class RaceScene
 
 		Track.Car player = Track.NewCar("PlayerCar", t, 0, true, canvas);
 		player.target.With<TTarget>();
-		// The player's tuning comes from PlayerPrefs through the manager's GetCarValue, which halves this deceleration.
-		TCar playerScript = player.Script<TCar>(false, 50, 0.2f, 0.1f, 0.1f, 25, 65);
+		TCar playerScript = player.PlayerScript<TCar>();
 		TUser user = player.go.With<TUser>(u => u.enabled = false);
 		// The finish hands the player's car to its AI, which drives on without reporting a lap.
-		TAi playerAi = Track.Set(player.go.With<TAi>(a => a.enabled = false), "ranksend", true, "currentPathObj", 1);
+		TAi playerAi = Track.Set(Track.AiControl(player.go.With<TAi>(a => a.enabled = false), t, 0), "ranksend", true);
 		Track.Hud h = Track.RaceHud(canvas, player, () => manager, () => user);
 
 		var ranking = Build.Obj("RealTimeRanking").With<RealTimeRanking>(r => { r.realtimegroup = t.lapanalyze; r.maxPlayer = 6; r.positionText = h.position; });
@@ -51,15 +47,14 @@ public static class RaceScene
 		for (int i = 0; i < 5; i++)
 		{
 			Track.Car c = Track.NewCar("AICar" + (i + 1), t, i + 1, false);
-			c.Script<TCar>(true, Ai[i, 0] + faster, Ai[i, 1], 0.1f, 0.3f, AiSteer, AiSteer);
-			SetAi(c.go.With<TAi>(a => a.enabled = false), t, manager, ranking, i + 1, t.slotPath[i + 1]);
+			c.AiScript<TCar>(i + 1, faster);
+			Track.Set(Track.AiControl(c.go.With<TAi>(a => a.enabled = false), t, i + 1), "raceManager", manager, "realTimeRanking", ranking);
 			ais[i] = c.go;
 		}
-		SetAi(playerAi, t, manager, ranking, 0, 1);
+		Track.Set(playerAi, "raceManager", manager, "realTimeRanking", ranking);
 
-		// The wrong-way reference starts high: the grid's warm-up loop to the lap line is no wrong way.
 		Track.Set(user, "raceManager", manager, "PlayerID", 0, "lap_Text", h.lap, "lapanalyzegroup", t.lapanalyze, "realTimeRanking", ranking,
-			"wrongDirgroup", t.wrongDir, "predistfromwrongtrack", 100000, "positionText", h.positionObj, "wrongway", h.wrongway,
+			"wrongDirgroup", t.wrongDir, "predistfromwrongtrack", Track.FirstWrongWayReference, "positionText", h.positionObj, "wrongway", h.wrongway,
 			"camObj", new[] { h.chaseCam, player.cockpit }, "contObj", new[] { h.tiltControls, h.buttonControls }, "mobile", true, "explode", player.explode);
 		extra?.Invoke(player, playerScript, user);
 
@@ -69,11 +64,5 @@ public static class RaceScene
 			"max_lap", 4, "playersname", (string[])Names.Clone(), "ranking", new string[6], "max_player", 6, "nametext", h.names,
 			"leaderboard", h.leaderboard, "positionText", h.positionObj, "Level_Count", level, "prizeMoneyText", h.prizes, "prizeMoneyFirstText", h.prizesFirst);
 		if (status != null) Track.Set(manager, "levelSatusName", status, "nextlevelSatusName", next);
-	}
-
-	static void SetAi<TAi>(TAi ai, Track.Loop t, object manager, RealTimeRanking ranking, int id, int firstPath)
-	{
-		Track.Set(ai, "pathgroup", t.path, "lapanalyzegroup", t.lapanalyze, "raceManager", manager, "realTimeRanking", ranking, "PlayerID", id,
-			"currentPathObj", firstPath, "maxsteer", AiMaxSteer, "distFromPath", AiDistFromPath);
 	}
 }

@@ -64,6 +64,7 @@ public static class Track
 		t.obstacle.With<BoxCollider>(b => { b.center = new Vector3(0, 0.5f, 0); b.size = new Vector3(4, 3, 2); });
 		t.slot[0] = PlayerSlot;
 		t.slotRot[0] = Quaternion.identity;
+		// The player's AI takes the car over at the lap line, so it drives first to the point after it.
 		t.slotPath[0] = 1;
 		for (int i = 1; i < 6; i++)
 		{
@@ -132,6 +133,25 @@ public static class Track
 		}
 		return o;
 	}
+
+	// The AI cars' own tuning, slot by slot: MaxSpeed and accel. Two outrun the first-run car driven by the
+	// README's steering, three don't; a Brake60 zone costs each a little every lap. Steering 20 with
+	// maxsteer 16 and distFromPath 15 holds the loop at speeds up to 80.
+	public static readonly float[,] AiTuning = { { 62, 0.3f }, { 60, 0.3f }, { 50, 0.3f }, { 48, 0.3f }, { 46, 0.3f } };
+	public const float AiSteer = 20, AiMaxSteer = 16, AiDistFromPath = 15;
+	/// <summary>The wrong-way reference a player's control starts from, so that the warm-up loop from the grid to the lap line shows no wrong way.</summary>
+	public const int FirstWrongWayReference = 100000;
+
+	/// <summary>The player's car script: GetCarValue sets its tuning from PlayerPrefs and halves this deceleration.</summary>
+	public static T PlayerScript<T>(this Car c) where T : Component, new() => c.Script<T>(false, 50, 0.2f, 0.1f, 0.1f, 25, 65);
+
+	/// <summary>The car script of the AI car at a slot (1 to 5), its speed raised by faster.</summary>
+	public static T AiScript<T>(this Car c, int slot, float faster = 0) where T : Component, new() =>
+		c.Script<T>(true, AiTuning[slot - 1, 0] + faster, AiTuning[slot - 1, 1], 0.1f, 0.3f, AiSteer, AiSteer);
+
+	/// <summary>An AI control's path, checkpoints, id and steering, driving first to the path point ahead of its slot.</summary>
+	public static T AiControl<T>(T ai, Loop t, int slot) => Set(ai, "pathgroup", t.path, "lapanalyzegroup", t.lapanalyze, "PlayerID", slot,
+		"currentPathObj", t.slotPath[slot], "maxsteer", AiMaxSteer, "distFromPath", AiDistFromPath);
 
 	/// <summary>The car script's parts and tuning, for CarCustomScript, QuickCarCustomSCript or MultiCarCustomScript.</summary>
 	public static T Script<T>(this Car c, bool ai, float maxSpeed, float accel, float deaccel, float brake, float steer, float powerSteer) where T : Component, new()
