@@ -15,12 +15,13 @@ public static class Track
 	public static readonly Vector3 PlayerSlot = new Vector3(88.618f, 0, 40.174f);
 	public const int PathPoints = 24, Checkpoints = 8, Markers = 12;
 
-	/// <summary>A point of the loop, degrees past the lap line, and the heading there.</summary>
-	public static Vector3 On(float deg, float off = 0)
+	/// <summary>The point of the loop so many degrees past the lap line.</summary>
+	public static Vector3 On(float deg)
 	{
 		float a = deg * Mathf.Deg2Rad;
-		return new Vector3(R - (R + off) * (float)Math.Cos(a), 0, (R + off) * (float)Math.Sin(a));
+		return new Vector3(R - R * (float)Math.Cos(a), 0, R * (float)Math.Sin(a));
 	}
+	/// <summary>The driving direction at that point.</summary>
 	public static Quaternion Heading(float deg) => Quaternion.Euler(0, deg, 0);
 
 	public class Loop
@@ -34,7 +35,7 @@ public static class Track
 	}
 
 	/// <summary>Degrees past the lap line of the AI cars' slots, one behind another, the first the farthest on.</summary>
-	public static float[] AiSlots = { 110, 100, 90, 80, 70 };
+	public static readonly float[] AiSlots = { 110, 100, 90, 80, 70 };
 
 	public static Loop NewLoop()
 	{
@@ -192,11 +193,8 @@ public static class Track
 		public GameObject[] Cam => new[] { startCam, chaseCam };
 	}
 
-	static Action Call(Func<object> target, string method) => () =>
-	{
-		object o = target();
-		o.GetType().GetMethod(method).Invoke(o, null);
-	};
+	/// <summary>Calls the target's public method by name when pressed; the target is fetched then, so it may be made after the HUD.</summary>
+	static Action Call(Func<object> target, string method) => () => ((Action)Delegate.CreateDelegate(typeof(Action), target(), method))();
 
 	/// <summary>The canvas, first made so the cars' speed text can go on it.</summary>
 	public static Transform Canvas() => Build.Obj("Canvas").transform;

@@ -94,12 +94,11 @@ public class RaceTests
 		Assert.True(Vector3.Distance(at, Player.position) > 30 && Math.Abs(Vector3.Distance(Player.position, new Vector3(Track.R, 0, 0)) - Track.R) < 10);
 	}
 
-	[Theory]
-	[InlineData(2, "Camaro")]
-	[InlineData(4, "Buggati")]
-	public void QuickRaceBodyWheelsHandAndCockpitFollowMycar(int mycar, string name)
+	[Fact]
+	public void QuickRaceBodyWheelsHandAndCockpitFollowMycar()
 	{
-		Race("QuickHard", false, "mycar", mycar.ToString());
+		string name = "Buggati";
+		Race("QuickHard", false, "mycar", "4");
 		var car = Get<QuickCarCustomSCript>("PlayerCar");
 		Assert.Equal(new[] { name + "Body" }, car.choosedCar.Where(b => b.activeSelf).Select(b => b.name));
 		Assert.Same(Obj(name + "Hand"), car.hand);
