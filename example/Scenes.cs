@@ -18,6 +18,7 @@ public static class Scenes
 	public static readonly Dictionary<int, Action> Builders = new Dictionary<int, Action>
 	{
 		[0] = StartScene,
+		[2] = TutorialScene.Scene,
 	};
 
 	public static void Register()
