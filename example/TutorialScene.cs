@@ -9,7 +9,7 @@ public static class TutorialScene
 	/// <summary>Degrees past the lap line: the FinishwithAI trigger (at the lap line, where the player's spiral from the grid settles on the loop), the StartStory trigger beyond it, and the respawn point before it.</summary>
 	public const float FinishDeg = 0, StoryDeg = 30, RespawnDeg = 350;
 
-	public static void Scene()
+	public static void Make()
 	{
 		Build.Obj("GraphicManager").With<GraphicManager>();
 		Track.Loop t = Track.NewLoop();
