@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Issue 5's jobs: the tutorial over its first race, and the story cut-scene, from a new game through the runner.</summary>
+public class TutorialTests
+{
+	static GameObject Obj(string name) => Engine.Objects.First(o => o.name == name);
+	static T Get<T>(string name) where T : class => Obj(name).GetComponent<T>();
+	static GameObject[] Cars => Engine.Objects.Where(o => o.GetComponent<CarCustomScript>() != null).ToArray();
+
+	/// <summary>A new game in the tutorial, skipped, its race started and driven by the README's steering until the countdown's GO.</summary>
+	static void Racing() => Play.Do("wait 0.1", "tap SkipTutorial", "tap taptostart", "wait 3.1", "tilt 0.6", "hold accel");
+
+	/// <summary>Plays frames until the condition holds (or the seconds run out); the seconds it took.</summary>
+	static float Until(Func<bool> done, float seconds)
+	{
+		float start = Time.realtimeSinceStartup;
+		while (!done() && Time.realtimeSinceStartup - start < seconds) Engine.Frame();
+		Play.NoErrors();
+		return Time.realtimeSinceStartup - start;
+	}
+
+	// Job 1: the tutorial, then its race until the AI takes the player's car over.
+	[Fact]
+	public void TutorialTeachesCameraAndTiltThenTheRaceHandsThePlayersCarToTheAi()
+	{
+		Play.Start();
+		Play.Do("wait 1.9");
+		Assert.Contains("[CamPosition] (locked)", Play.Look());
+		Play.Do("wait 0.2");
+		Assert.Contains("tuttext: TRY TO CHANGE YOUR CAMERA VIEW\n  image arrow0: arrow0\n  [CamPosition]\n", Play.Look());
+		Play.Do("tap CamPosition", "wait 0.1");
+		Assert.True(Obj("CockpitCamera").activeSelf && !Obj("ChaseCamera").activeSelf && !Obj("CutsceneCamera").activeSelf);
+		Assert.Contains("tuttext: TILT LEFT", Play.Look());
+		Play.Do("tilt -0.6", "wait 0.3");
+		Assert.Contains("tuttext: TILT RIGHT", Play.Look());
+		Play.Do("tilt 0.6", "wait 0.3");
+		string s = Play.Look();
+		Assert.Contains("tuttext: USE HANDBRAKE FOR DRIFT THE CAR", s);
+		Assert.Contains("[tutFinishButton]", s);
+		Play.Do("tap tutFinishButton");
+		s = Play.Look();
+		Assert.Contains("[taptostart]", s);
+		Assert.Contains("image accel", s);
+		Assert.DoesNotContain("tuttext", s);
+		Play.Do("tap taptostart", "wait 3.1", "hold accel", "wait 1");
+		Assert.All(Cars.Skip(1), c => Assert.True(c.GetComponent<AIControlTUT>().enabled));
+		GameObject player = Obj("PlayerCar");
+		Assert.True(player.GetComponent<UserControlTUT>().enabled);
+		Assert.All(Cars, c => Assert.True(c.GetComponent<CarCustomScript>().speed > 5));
+		Until(() => player.GetComponent<AIControlTUT>().enabled, 20);
+		Assert.False(player.GetComponent<UserControlTUT>().enabled);
+		Assert.InRange(Vector3.Distance(player.transform.position, Obj("FinishwithAI").transform.position), 0, 8);
+	}
+
+	// Job 2: the story, from the StartStory trigger to the menu.
+	[Fact]
+	public void StoryRunsInItsTimedOrderThenStoresTheTutorialDoneAndTheNextStartOpensTheMenu()
+	{
+		string file = Path.Combine(Path.GetTempPath(), "tuttests-" + Guid.NewGuid() + ".prefs");
+		Environment.SetEnvironmentVariable("PLAYERPREFS", file);
+		try
+		{
+			Play.Start();
+			Racing();
+			var trigger = Get<StartStory>("StartStory");
+			FieldInfo story = typeof(StartStory).GetField("story", BindingFlags.NonPublic | BindingFlags.Instance);
+			Until(() => (bool)story.GetValue(trigger), 30);
+			Text sub = Get<Text>("subtitle");
+			CanvasGroup fader = Get<CanvasGroup>("Fader");
+			Assert.InRange(Until(() => fader.alpha > 0, 5), 1.9f, 2.1f);
+			Assert.InRange(Until(() => sub.gameObject.activeInHierarchy, 5), 0.9f, 1.1f);
+			Assert.Equal("BUSTED", sub.text);
+			Assert.Equal(0, fader.alpha);
+			Image pic = Get<Image>("StoryPicture");
+			float busted = Time.realtimeSinceStartup;
+			var seen = new List<string>();
+			string text = sub.text, sprite = null;
+			bool fading = false;
+			while (Application.loadedLevelName == "Tutorial" && Time.realtimeSinceStartup - busted < 45)
+			{
+				Engine.Frame();
+				string at = (Time.realtimeSinceStartup - busted).ToString("0.0") + " ";
+				if (!sub) break;
+				if (sub.text != text) seen.Add(at + string.Concat((text = sub.text).Take(12)));
+				if (pic.overrideSprite?.name != sprite) seen.Add(at + (sprite = pic.overrideSprite.name));
+				if (fader.alpha > 0 && !fading) { fading = true; seen.Add(at + "fade"); }
+			}
+			seen.Add((Time.realtimeSinceStartup - busted).ToString("0.0") + " " + Application.loadedLevelName);
+			Assert.Equal(new[]
+			{
+				"2.2 StoryPic0", "2.4 Officer: Mar", "4.5 Banned from ", "6.4 Hit and Run ", "7.5 and yesterda", "9.5 mark: Look!",
+				"9.9 that was a f", "13.5 Stop it mark", "16.7 I will leave", "20.2 Mark : Okay!", "22.7 Officer: GOO",
+				"23.2 StoryPic1", "23.4 This is Deni", "25.2 Every year h", "29.2 StoryPic0", "29.4 Your Job is ",
+				"34.2 StoryPic2", "34.4 We will prov", "37.2 fade", "38.2 Menu",
+			}, seen);
+			Assert.Equal(1, PlayerPrefs.GetInt("TUT"));
+			Play.Start();
+			Play.Do("wait 0.1");
+			Assert.Equal("Menu", Application.loadedLevelName);
+		}
+		finally { Environment.SetEnvironmentVariable("PLAYERPREFS", null); File.Delete(file); }
+	}
+}
