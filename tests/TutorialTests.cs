@@ -107,4 +107,129 @@ public class TutorialTests
 		}
 		finally { Environment.SetEnvironmentVariable("PLAYERPREFS", null); File.Delete(file); }
 	}
+
+	// The rules the jobs rest on.
+	[Fact]
+	public void TiltCountsOnlyAfterTheCameraChange_LeftThenRight_EachPast25Degrees()
+	{
+		Play.Start();
+		Play.Do("tilt -0.6", "wait 1", "tap CamPosition", "wait 1.1");
+		Assert.Contains("CamPosition is locked", Play.Output.ToString());
+		Assert.Contains("tuttext: TRY TO CHANGE YOUR CAMERA VIEW", Play.Look());
+		// 0.5 is 22.5 degrees; 0.57 is 25.65.
+		Play.Do("tilt -0.5", "tap CamPosition", "wait 1", "tap CamPosition");
+		Assert.Contains("CamPosition is locked", Play.Output.ToString());
+		Assert.Contains("tuttext: TILT LEFT", Play.Look());
+		Play.Do("tilt 0.6", "wait 1");
+		Assert.Contains("tuttext: TILT LEFT", Play.Look());
+		Play.Do("tilt -0.57", "wait 1");
+		Assert.Contains("tuttext: TILT RIGHT", Play.Look());
+		Play.Do("tilt 0.5", "wait 1");
+		Assert.Contains("tuttext: TILT RIGHT", Play.Look());
+		Play.Do("tilt 0.57", "wait 1");
+		Assert.Contains("tuttext: USE HANDBRAKE FOR DRIFT THE CAR", Play.Look());
+		Assert.True(Obj("ChaseCamera").activeSelf && !Obj("CockpitCamera").activeSelf);
+	}
+
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]
+	[InlineData(2)]
+	public void SkipTutorialAtAnyPointLeavesOnlyTheRaceControls(int stage)
+	{
+		Play.Start();
+		Play.Do(new[] { new[] { "wait 0.1" }, new[] { "wait 2.1", "tap CamPosition" }, new[] { "wait 2.1", "tap CamPosition", "tilt -0.6", "wait 0.5" } }[stage]);
+		// Skipped before 2 s, the camera prompt still comes, inside the hidden tutorial panel.
+		Play.Do("tap SkipTutorial", "wait 2.5");
+		string s = Play.Look();
+		foreach (string shown in new[] { "[taptostart]", "image accel", "image handbrake", "[pause]" }) Assert.Contains(shown, s);
+		foreach (string gone in new[] { "tuttext", "arrow", "tuthand", "[CamPosition]", "[SkipTutorial]", "[tutFinishButton]" }) Assert.DoesNotContain(gone, s);
+		Assert.False(Obj("CutsceneCamera").activeSelf);
+		Assert.NotEqual(Obj("ChaseCamera").activeSelf, Obj("CockpitCamera").activeSelf);
+	}
+
+	static bool Released(GameObject c) => c.name == "PlayerCar" ? c.GetComponent<UserControlTUT>().enabled : c.GetComponent<AIControlTUT>().enabled;
+
+	[Fact]
+	public void CountdownShowsASpriteEachSecondAndReleasesEveryCarAtThree()
+	{
+		Play.Start();
+		Play.Do("wait 0.1", "tap SkipTutorial", "tap taptostart", "wait 0.5");
+		Assert.Equal("Countdown", Get<AudioSource>("Racemanager").shots.Single().name);
+		foreach (string sprite in new[] { "Count3", "Count2", "Count1", "CountGo" })
+		{
+			string s = Play.Look();
+			Assert.Contains("image Countdown: " + sprite + "\n  image ApplyAccel", s);
+			Assert.All(Cars, c => Assert.Equal(sprite == "CountGo", Released(c)));
+			Play.Do("wait 1");
+		}
+		Assert.DoesNotContain("Countdown", Play.Look());
+		Assert.DoesNotContain("ApplyAccel", Play.Look());
+		Assert.False(Obj("Racemanager").activeSelf);
+	}
+
+	[Fact]
+	public void PauseOrLeavingTheAppStopsTheCountdownUntilResume_RestartReloadsTheTutorial()
+	{
+		Play.Start();
+		Play.Do("wait 0.1", "tap SkipTutorial", "tap taptostart", "wait 0.5", "background", "wait 2");
+		Assert.Equal(0, Time.timeScale);
+		string s = Play.Look();
+		Assert.Contains("image Countdown: Count3", s);
+		Assert.Contains("[Resume]", s);
+		Play.Do("foreground", "tap Resume", "wait 0.6");
+		Assert.Contains("image Countdown: Count2", Play.Look());
+		Assert.DoesNotContain("[Resume]", Play.Look());
+		Play.Do("wait 3", "tap pause");
+		Assert.Equal(0, Time.timeScale);
+		Play.Do("tap Restart", "wait 0.1");
+		Assert.Contains("scene 2 Tutorial loaded", Play.Output.ToString());
+		Assert.Equal(1, Time.timeScale);
+		Assert.Contains("[SkipTutorial]", Play.Look());
+	}
+
+	[Fact]
+	public void ATippedCarComesBackTwoSecondsLaterAtTheStart_OrAtTheRespawnPointOnceItCameNear()
+	{
+		Play.Start();
+		Racing();
+		Play.Do("wait 1");
+		GameObject car = Obj("PlayerCar"), boom = Obj("Explosion");
+		car.transform.Rotate(0, 0, 40);
+		Play.Do("wait 0.1", "release accel", "tilt 0");
+		Vector3 at = car.transform.position;
+		Assert.True(boom.activeSelf && boom.transform.parent == car.transform);
+		Play.Do("wait 1.8");
+		Assert.Equal(at, car.transform.position);
+		Play.Do("wait 0.2");
+		Assert.Equal(Track.PlayerSlot, car.transform.position);
+		Assert.True(car.transform.forward.z > 0.999f && car.transform.up.y > 0.999f);
+		Assert.False(boom.activeSelf);
+		Vector3 respawn = Obj("RespawnPosition").transform.position;
+		car.transform.position = respawn + new Vector3(0, 0, -30);
+		Play.Do("wait 0.1");
+		car.transform.Rotate(0, 0, 40);
+		Play.Do("wait 2.2");
+		Assert.Equal(respawn, car.transform.position);
+	}
+
+	[Fact]
+	public void StorySkipFadesOutAtOnceStoresTheTutorialDoneAndOpensTheMenu()
+	{
+		Play.Start();
+		Racing();
+		Text sub = Get<Text>("subtitle");
+		Until(() => sub.gameObject.activeInHierarchy, 30);
+		Play.Do("wait 6.3");
+		Assert.StartsWith("Banned", sub.text);
+		CanvasGroup fader = Get<CanvasGroup>("Fader");
+		Play.Do("tap skip", "wait 0.5");
+		Assert.InRange(fader.alpha, 0.45f, 0.55f);
+		Play.Do("wait 0.4");
+		Assert.StartsWith("Banned", sub.text);
+		Assert.Equal(0, PlayerPrefs.GetInt("TUT"));
+		Play.Do("wait 0.2");
+		Assert.Equal(1, PlayerPrefs.GetInt("TUT"));
+		Assert.Equal("Menu", Application.loadedLevelName);
+	}
 }
