@@ -54,6 +54,7 @@ public static class TutorialScene
 		player.target.With<TargetCameraHelper>();
 		player.Script<CarCustomScript>(false, 50, 0.2f, 0.05f, 0.1f, 25, 65);
 		var user = player.go.With<UserControlTUT>(u => u.enabled = false);
+		// Taking over at the lap line, the player's AI drives to path point 1 first.
 		AiControl(player.go, t, 1);
 		rm.mycars = player.go;
 		rm.cars = new GameObject[5];
