@@ -7,6 +7,9 @@ using UnityEngine.UI;
 public static class RaceScene
 {
 	public static readonly string[] Names = { "You", "Blaze", "Nitro", "Viper", "Ghost", "Rook" };
+	// The AI tuning, kept here under its first names for the scenes that read it from here.
+	public static readonly float[,] Ai = Track.AiTuning;
+	public const float AiSteer = Track.AiSteer, AiMaxSteer = Track.AiMaxSteer, AiDistFromPath = Track.AiDistFromPath;
 
 	/// <summary>Story race level n.</summary>
 	public static void Level(int n) => Scene<RacemanagerMain, CarCustomScript, UserControl, AIcontrol, TargetCameraHelper>(n, "Level" + n, "Level" + (n + 1), 0, null);
