@@ -22,6 +22,7 @@ public static class Scenes
 		[3] = () => RaceScene.Level(1), [4] = () => RaceScene.Level(2), [7] = () => RaceScene.Level(5), [8] = () => RaceScene.Level(6),
 		[11] = () => RaceScene.Level(9), [12] = () => RaceScene.Level(10), [15] = () => RaceScene.Level(13), [16] = () => RaceScene.Level(14),
 		[19] = () => RaceScene.Quick(1), [20] = () => RaceScene.Quick(2), [21] = () => RaceScene.Quick(3), [22] = () => RaceScene.Quick(4),
+		[23] = MultiplayerScene.Make,
 	};
 
 	public static void Register()
