@@ -9,8 +9,8 @@ using UnityEngine.UI;
 public static class MultiplayerScene
 {
 	static readonly string[] carNames = { "Dodge", "Mustang", "Camaro", "Lamb", "Buggati" };
-	/// <summary>The two start slots, side by side just behind the lap line, heading along the loop (+z).</summary>
-	public static readonly Vector3[] Slots = { new Vector3(-3, 0, -6), new Vector3(3, 0, -6) };
+	/// <summary>The two start slots, heading +z: the races' grid slot, from which steady steering spirals out onto the loop, and one 4 m to its right.</summary>
+	public static readonly Vector3[] Slots = { Track.PlayerSlot, Track.PlayerSlot + new Vector3(4, 0, 0) };
 
 	static Action Call(object target, string method) => (Action)Delegate.CreateDelegate(typeof(Action), target, method);
 
