@@ -149,10 +149,10 @@ public class MultiplayerTests : IDisposable
 		Transform me = Multiplayermanager.Instance.mycar.transform;
 		Transform[] checks = Engine.Objects.First(o => o.name == "lapanalyzegroup").transform.Cast<Transform>().ToArray();
 		for (int lap = 0; lap < 3; lap++)
-			for (int i = 0; i < checks.Length; i++)
+			foreach (Transform check in checks)
 			{
-				me.position = checks[i].position + Vector3.right;
-				if (lap == 0 && i == 2) Until(() => bob.Shows("car RivalCar at " + me.position), "Bob's rival car following");
+				me.position = check.position + Vector3.right;
+				Until(() => bob.Shows("car RivalCar at " + me.position), "Bob's rival car following");
 				for (int f = 0; f < 8; f++) { Engine.Frame(); Thread.Sleep(15); }
 			}
 		me.position = new Vector3(0, 0, -8);
