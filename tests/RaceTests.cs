@@ -220,6 +220,21 @@ public class RaceTests
 		Assert.True(Shown("TiltControls") && !Shown("ButtonControls"));
 	}
 
+	// The keyboard drives the scripts' editor path, which the phone's scene leaves off.
+	[Fact]
+	public void KeyboardDrivesWhenTheSceneIsSetForTheEditor()
+	{
+		Race("Level1", false);
+		Get<UserControl>("PlayerCar").mobile = false;
+		Play.Do("release accel", "wait 3", "key Vertical 1", "key Horizontal 0.5", "wait 2");
+		CarCustomScript car = Car("PlayerCar");
+		Assert.True(car.speed > 5 && Player.eulerAngles.y > 10 && Player.eulerAngles.y < 90, "speed " + car.speed + " yaw " + Player.eulerAngles.y);
+		Play.Do("key space down", "wait 2");
+		Assert.Equal(0, car.speed);
+		Play.Do("key space up", "key Vertical -1", "wait 1");
+		Assert.True(car.speed < 0);
+	}
+
 	[Fact]
 	public void AiBrakesForWhatItsSensorsSeeBacksAwayWhenStuckAndBrakesInBrake60()
 	{
