@@ -21,6 +21,8 @@ public static class Scenes
 		[1] = MenuScene.Make,
 		[3] = () => RaceScene.Level(1), [4] = () => RaceScene.Level(2), [7] = () => RaceScene.Level(5), [8] = () => RaceScene.Level(6),
 		[11] = () => RaceScene.Level(9), [12] = () => RaceScene.Level(10), [15] = () => RaceScene.Level(13), [16] = () => RaceScene.Level(14),
+		[5] = () => DuelScenes.Knockout(3), [9] = () => DuelScenes.Knockout(7), [13] = () => DuelScenes.Knockout(11), [17] = () => DuelScenes.Knockout(15),
+		[6] = () => DuelScenes.Dual(4), [10] = () => DuelScenes.Dual(8), [14] = () => DuelScenes.Dual(12), [18] = () => DuelScenes.Dual(16),
 		[19] = () => RaceScene.Quick(1), [20] = () => RaceScene.Quick(2), [21] = () => RaceScene.Quick(3), [22] = () => RaceScene.Quick(4),
 	};
 
