@@ -19,6 +19,7 @@ public static class Scenes
 	{
 		[0] = StartScene,
 		[1] = MenuScene.Make,
+		[2] = TutorialScene.Make,
 		[3] = () => RaceScene.Level(1), [4] = () => RaceScene.Level(2), [7] = () => RaceScene.Level(5), [8] = () => RaceScene.Level(6),
 		[11] = () => RaceScene.Level(9), [12] = () => RaceScene.Level(10), [15] = () => RaceScene.Level(13), [16] = () => RaceScene.Level(14),
 		[5] = () => DuelScenes.Knockout(3), [9] = () => DuelScenes.Knockout(7), [13] = () => DuelScenes.Knockout(11), [17] = () => DuelScenes.Knockout(15),
