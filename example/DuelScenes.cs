@@ -6,8 +6,8 @@ using UnityEngine.UI;
 
 public static class DuelScenes
 {
-	/// <summary>The dual rival's slot and tuning (a row of RaceScene.Ai).</summary>
-	public const int DualSlot = 1, DualAi = 2;
+	/// <summary>The dual rival's slot, with its tuning: the first-run car driven by the README's steering beats it.</summary>
+	public const int DualSlot = 3;
 
 	/// <summary>Story knockout level n.</summary>
 	public static void Knockout(int n)
@@ -56,11 +56,10 @@ public static class DuelScenes
 
 		s.player = Track.NewCar("PlayerCar", t, 0, true, canvas);
 		s.player.target.With<TargetCameraHelper>();
-		// The player's tuning comes from PlayerPrefs through the manager's GetCarValue.
-		CarCustomScript playerScript = s.player.Script<CarCustomScript>(false, 50, 0.2f, 0.1f, 0.1f, 25, 65);
+		CarCustomScript playerScript = s.player.PlayerScript<CarCustomScript>();
 		TUser user = s.player.go.With<TUser>(u => u.enabled = false);
 		// The finish hands the player's car to its AI, which drives on without reporting a lap.
-		TAi playerAi = Track.Set(s.player.go.With<TAi>(a => a.enabled = false), "ranksend", true);
+		TAi playerAi = Track.Set(Track.AiControl(s.player.go.With<TAi>(a => a.enabled = false), t, 0), "ranksend", true);
 		TManager manager = s.manager;
 		s.hud = Track.RaceHud(canvas, s.player, () => manager, () => user);
 		// The leaderboard shows the mode's result and prize; the race's place list is not read here.
@@ -75,16 +74,16 @@ public static class DuelScenes
 		s.ais = new GameObject[cars - 1];
 		for (int i = 0; i < cars - 1; i++)
 		{
-			int slot = cars == 2 ? DualSlot : i + 1, tune = cars == 2 ? DualAi : i;
+			int slot = cars == 2 ? DualSlot : i + 1;
 			Track.Car c = Track.NewCar("AICar" + (i + 1), t, slot, false);
-			c.Script<CarCustomScript>(true, RaceScene.Ai[tune, 0], RaceScene.Ai[tune, 1], 0.1f, 0.3f, RaceScene.AiSteer, RaceScene.AiSteer);
-			SetAi(c.go.With<TAi>(a => a.enabled = false), t, managerField, s.manager, s.ranking, i + 1, t.slotPath[slot]);
+			c.AiScript<CarCustomScript>(slot);
+			Track.Set(Track.AiControl(c.go.With<TAi>(a => a.enabled = false), t, slot), managerField, s.manager, "realTimeRanking", s.ranking, "PlayerID", i + 1);
 			s.ais[i] = c.go;
 		}
-		SetAi(playerAi, t, managerField, s.manager, s.ranking, 0, 1);
+		Track.Set(playerAi, managerField, s.manager, "realTimeRanking", s.ranking);
 
 		Track.Set(user, managerField, s.manager, "PlayerID", 0, "lap_Text", s.hud.lap, "lapanalyzegroup", t.lapanalyze, "realTimeRanking", s.ranking,
-			"wrongDirgroup", t.wrongDir, "predistfromwrongtrack", 100000, "positionText", s.hud.positionObj, "wrongway", s.hud.wrongway,
+			"wrongDirgroup", t.wrongDir, "predistfromwrongtrack", Track.FirstWrongWayReference, "positionText", s.hud.positionObj, "wrongway", s.hud.wrongway,
 			"camObj", new[] { s.hud.chaseCam, s.player.cockpit }, "contObj", new[] { s.hud.tiltControls, s.hud.buttonControls }, "mobile", true,
 			"explode", s.player.explode);
 		Track.Set(s.manager, "Cam", s.hud.Cam, "tapToStart", s.hud.tapToStart, "pauseObj", s.hud.pausePanel, "prizeMoneyObj", s.hud.prizePanel,
@@ -93,11 +92,5 @@ public static class DuelScenes
 			"controllerButton", s.hud.controllerButton, "carScript", playerScript, "userCar", user, "leaderboard", s.hud.leaderboard,
 			"positionText", s.hud.positionObj, "Level_Count", level, "levelSatusName", "Level" + level, "nextlevelSatusName", "Level" + (level + 1));
 		return s;
-	}
-
-	static void SetAi(object ai, Track.Loop t, string managerField, object manager, RealTimeRanking ranking, int id, int firstPath)
-	{
-		Track.Set(ai, "pathgroup", t.path, "lapanalyzegroup", t.lapanalyze, managerField, manager, "realTimeRanking", ranking, "PlayerID", id,
-			"currentPathObj", firstPath, "maxsteer", RaceScene.AiMaxSteer, "distFromPath", RaceScene.AiDistFromPath);
 	}
 }
