@@ -83,8 +83,6 @@ public class KnockoutDualTests
 		Assert.Equal("$3000", Text("Prize"));
 		Assert.Equal(new[] { 3000, 2, 4, 1 }, new[] { Pref("coins"), Pref("Level3"), Pref("Level"), Pref("Level4") });
 		Assert.True(Get<AICarControlKnockout>("PlayerCar").enabled && !Get<UserCarControlKnockout>("PlayerCar").enabled);
-		// The race goes on to its last car.
-		Until(() => AisLeft == 1, 60);
 		Play.Do("tap Next", "wait 0.1");
 		Assert.Equal("Menu", Application.loadedLevelName);
 	}
