@@ -96,7 +96,9 @@ public class Runner
 		output.WriteLine("scene: " + Application.loadedLevelName);
 		foreach (GameObject go in Engine.Objects)
 		{
-			if (!go.activeInHierarchy) continue;
+			// An object shrunk to nothing is off the screen, as the races hide their position text.
+			Vector3 scale = go.transform.lossyScale;
+			if (!go.activeInHierarchy || scale.x == 0 || scale.y == 0 || scale.z == 0) continue;
 			if (go.GetComponent<Text>() is Text t && t.enabled) output.WriteLine("  " + go.name + ": " + t.text);
 			if (go.GetComponent<Button>() is Button b && b.enabled) output.WriteLine("  [" + go.name + "]" + (b.interactable ? "" : " (locked)"));
 			if (go.GetComponent<Image>() is Image i && i.enabled && (i.overrideSprite ?? i.sprite) is Sprite s) output.WriteLine("  image " + go.name + ": " + s.name);

@@ -155,6 +155,7 @@ public class MultiplayerTests : IDisposable
 				Until(() => bob.Shows("car RivalCar at " + me.position), "Bob's rival car following");
 				for (int f = 0; f < 8; f++) { Engine.Frame(); Thread.Sleep(15); }
 			}
+		Assert.Contains("Position: 2/2", bob.Screen());
 		me.position = new Vector3(0, 0, -8);
 		me.GetComponent<MultiCarCustomScript>().speed = 50;
 		Until(() => Shows("Result: YOU WIN!"), "Ann's finish");
@@ -165,9 +166,7 @@ public class MultiplayerTests : IDisposable
 		Assert.Equal(coins + 5000, PlayerPrefs.GetInt("coins"));
 		Assert.False(Control.enabled);
 		Until(() => bob.Shows("Result: YOU LOSE!"), "Bob's loss");
-		screen = bob.Screen();
-		Assert.Contains("Position: 2/2", screen);
-		Assert.Contains("Prize: $0", screen);
+		Assert.Contains("Prize: $0", bob.Screen());
 	}
 
 	[Fact]
