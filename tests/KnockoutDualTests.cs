@@ -3,14 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Issue 4's knockout and dual levels, played through the runner's scenes and commands.</summary>
 public class KnockoutDualTests
 {
-	static GameObject Obj(string name) => Engine.Objects.First(o => o.name == name);
-	static T Get<T>(string name) where T : class => Obj(name).GetComponent<T>();
-	static bool Shown(string name) => Obj(name).activeInHierarchy;
-	static string Text(string name) => Get<Text>(name).text;
 	static int Pref(string key) => PlayerPrefs.GetInt(key);
 	static int AisLeft => Enumerable.Range(1, 5).Count(i => Engine.Objects.Any(o => o.name == "AICar" + i && o.activeSelf));
 

@@ -5,6 +5,7 @@ using GooglePlayGames;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Issue 3's jobs: scene 0's start and the menu scene, played through the runner's scenes and commands.</summary>
 public class MenuTests
@@ -12,11 +13,7 @@ public class MenuTests
 	static readonly string[] cars = { "Dodge", "Mustang", "Camaro", "Lamb", "Buggati" };
 	static readonly string[] colours = { "DodgeColor", "MustangColor", "CamaroColor", "lambColor", "BuggattiColor" };
 
-	static GameObject Obj(string name) => Engine.Objects.First(o => o.name == name);
-	static T Get<T>(string name) where T : class => Obj(name).GetComponent<T>();
-	static bool Shown(string name) => Obj(name).activeInHierarchy;
 	static string Sprite(string name) => Get<Image>(name).overrideSprite.name;
-	static string Text(string name) => Get<Text>(name).text;
 	static float Value(string slider) => Get<Slider>(slider).value;
 	static string[] Prices() => new[] { Text("EnginePrice"), Text("BrakePrice"), Text("TyrePrice") };
 

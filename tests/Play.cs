@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>Plays the game through the runner's scenes and commands, without waiting for the clock.</summary>
 public static class Play
@@ -38,6 +40,12 @@ public static class Play
 	{
 		if (Engine.Errors.Count > 0) throw new System.Exception("a script threw", Engine.Errors[0]);
 	}
+
+	/// <summary>The scene's first object of that name, one of its components, whether it shows, its text.</summary>
+	public static GameObject Obj(string name) => Engine.Objects.First(o => o.name == name);
+	public static T Get<T>(string name) where T : class => Obj(name).GetComponent<T>();
+	public static bool Shown(string name) => Obj(name).activeInHierarchy;
+	public static string Text(string name) => Get<Text>(name).text;
 
 	/// <summary>What `look` prints now.</summary>
 	public static string Look()

@@ -3,14 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Issue 4's race levels and quick races, played through the runner's scenes and commands.</summary>
 public class RaceTests
 {
-	static GameObject Obj(string name) => Engine.Objects.First(o => o.name == name);
-	static T Get<T>(string name) where T : class => Obj(name).GetComponent<T>();
-	static bool Shown(string name) => Obj(name).activeInHierarchy;
-	static string Text(string name) => Get<Text>(name).text;
 	static string[] Places() => Enumerable.Range(1, 6).Select(i => Text("Place" + i)).ToArray();
 	static CarCustomScript Car(string name) => Get<CarCustomScript>(name);
 	static Transform Player => Obj("PlayerCar").transform;

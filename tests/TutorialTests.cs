@@ -6,12 +6,11 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Issue 5's jobs: the tutorial over its first race, and the story cut-scene, from a new game through the runner.</summary>
 public class TutorialTests
 {
-	static GameObject Obj(string name) => Engine.Objects.First(o => o.name == name);
-	static T Get<T>(string name) where T : class => Obj(name).GetComponent<T>();
 	static GameObject[] Cars => Engine.Objects.Where(o => o.GetComponent<CarCustomScript>() != null).ToArray();
 
 	/// <summary>A new game in the tutorial, skipped, its race started and driven by the README's steering until the countdown's GO.</summary>

@@ -45,7 +45,6 @@ namespace UnityEngine
 		public readonly List<AudioClip> shots = new List<AudioClip>();
 		public bool isPlaying { get; private set; }
 		public void Play() => isPlaying = true;
-		public void Stop() => isPlaying = false;
 		public void PlayOneShot(AudioClip clip) { if (enabled) shots.Add(clip); }
 	}
 

@@ -264,13 +264,11 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static int frameCount { get; private set; }
 		public static float timeScale { get; set; } = 1;
 
-		internal static void Reset() { deltaTime = time = realtimeSinceStartup = 0; frameCount = 0; timeScale = 1; }
+		internal static void Reset() { deltaTime = time = realtimeSinceStartup = 0; timeScale = 1; }
 		internal static void Advance(float dt)
 		{
-			frameCount++;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
 			realtimeSinceStartup += dt;

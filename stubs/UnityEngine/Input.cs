@@ -55,7 +55,6 @@ namespace UnityEngine
 		public static float GetFloat(string key) => Values.TryGetValue(key, out object v) && v is float f ? f : 0;
 		public static void SetInt(string key, int value) { Values[key] = value; Save(); }
 		public static void SetFloat(string key, float value) { Values[key] = value; Save(); }
-		public static bool HasKey(string key) => Values.ContainsKey(key);
 
 		/// <summary>Reads the settings again from the PLAYERPREFS file, or starts empty without one.</summary>
 		public static void Reload()

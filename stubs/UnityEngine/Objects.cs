@@ -118,7 +118,6 @@ namespace UnityEngine
 				else if (onEnableSent) { onEnableSent = false; Engine.Send(this, "OnDisable"); }
 			}
 		}
-		public bool isActiveAndEnabled => isEnabled && owner != null && owner.activeInHierarchy;
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -178,13 +177,10 @@ namespace UnityEngine
 		}
 
 		public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-		public int childCount => children.Count;
-		public Transform GetChild(int i) => children[i];
 		public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
 		Vector3 LocalToParent(Vector3 p) => localPosition + localRotation * Vector3.Scale(localScale, p);
 		public Vector3 TransformPoint(Vector3 p) => parentT == null ? LocalToParent(p) : parentT.TransformPoint(LocalToParent(p));
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (parentT != null) p = parentT.InverseTransformPoint(p);
