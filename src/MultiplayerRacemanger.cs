@@ -252,9 +252,10 @@ public class MultiplayerRacemanger : MonoBehaviour {
 	
 	/// <summary>
 	/// Index 0 means the local player finished and takes the win; any other index reports the
-	/// opponent car and counts as a loss.
+	/// opponent car and counts as a loss. Once the race is finished, a later call changes nothing.
 	/// </summary>
 	public void Ranking (int i){
+		if(gamefinish) return;
 		if(i==0){
 			leaderboard.SetActive(true);
 			mycar.GetComponent<MultiplayerUserControl>().SendReport();

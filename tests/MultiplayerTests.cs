@@ -139,7 +139,7 @@ public class MultiplayerTests : IDisposable
 	public void FirstHomeWinsAndTheRivalLosesWhenAnnsCarCrossesTheLine()
 	{
 		Match(27303);
-		int coins = PlayerPrefs.GetInt("coins");
+		int coins = PlayerPrefs.GetInt("coins"), bobCoins = bob.Coins;
 		MultiplayerCar rival = Multiplayermanager.Instance.cars.GetComponent<MultiplayerCar>();
 		// Bob's car and paint come once, when his race starts: the Camaro in paint 3, texMain[15].
 		Until(() => rival.carstype[2].activeSelf && Control.enabled, "the start");
@@ -167,13 +167,26 @@ public class MultiplayerTests : IDisposable
 		Assert.False(Control.enabled);
 		Until(() => bob.Shows("Result: YOU LOSE!"), "Bob's loss");
 		Assert.Contains("Prize: $0", bob.Screen());
+
+		// Bob's rival car crosses the line on Ann's copy too, and Ann leaves: each keeps the result of the finished race.
+		RivalLaps(checks);
+		screen = Play.Look();
+		Assert.Contains("Result: YOU WIN!", screen);
+		Assert.Contains("Prize: $5000", screen);
+		Assert.Equal(coins + 5000, PlayerPrefs.GetInt("coins"));
+		Play.Do("tap GoHome");
+		Until(() => bob.Errors.Contains("Room: [Participant: 'Ann'"), "Ann leaving Bob's room");
+		screen = bob.Screen();
+		Assert.Contains("Result: YOU LOSE!", screen);
+		Assert.Contains("Prize: $0", screen);
+		Assert.Equal(bobCoins, bob.Coins);
 	}
 
 	[Fact]
 	public void GiveUpLosesAndTheRivalWinsAsItLeaves()
 	{
 		Match(27304);
-		int coins = PlayerPrefs.GetInt("coins");
+		int coins = PlayerPrefs.GetInt("coins"), bobCoins = bob.Coins;
 		Until(() => Control.enabled, "the start");
 		Play.Do("tap GiveUp");
 		string screen = Play.Look();
@@ -183,6 +196,7 @@ public class MultiplayerTests : IDisposable
 		Assert.Equal(coins, PlayerPrefs.GetInt("coins"));
 		Until(() => bob.Shows("LogText: You Win! Opponent Left Room!"), "Bob's win");
 		Assert.Contains("Result: YOU WIN!", bob.Screen());
+		Assert.Equal(bobCoins + 5000, bob.Coins);
 	}
 
 	[Fact]
@@ -251,17 +265,24 @@ public class MultiplayerTests : IDisposable
 
 		// Over the line, round three times and over it again: the rival finishes and Ann loses, with no prize.
 		int coins = PlayerPrefs.GetInt("coins");
-		for (int lap = 0; lap < 4; lap++)
-			for (int i = 0; i < (lap < 3 ? checks.Length : 1); i++)
-			{
-				mp.OnRealTimeMessageReceived(false, "b", P(checks[i].position, 0, 0, 0));
-				Play.Do("wait 0.1");
-			}
+		RivalLaps(checks);
 		string screen = Play.Look();
 		Assert.Contains("Result: YOU LOSE!", screen);
 		Assert.Contains("Prize: $0", screen);
 		Assert.Equal(coins, PlayerPrefs.GetInt("coins"));
 		Assert.False(Control.enabled);
+	}
+
+	/// <summary>Bob's car, by his messages, over the line, round three times and over it again; each place is sent before each of six frames, over what his copy sends.</summary>
+	static void RivalLaps(Transform[] checks)
+	{
+		for (int lap = 0; lap < 4; lap++)
+			for (int i = 0; i < (lap < 3 ? checks.Length : 1); i++)
+				for (int f = 0; f < 6; f++)
+				{
+					Multiplayermanager.Instance.OnRealTimeMessageReceived(false, "b", P(checks[i].position, 0, 0, 0));
+					Engine.Frame();
+				}
 	}
 
 	static byte[] Message(char kind, params byte[][] fields) => new[] { (byte)kind }.Concat(fields.SelectMany(f => f)).ToArray();
@@ -322,6 +343,9 @@ public class MultiplayerTests : IDisposable
 		}
 
 		public bool Shows(string text) => Screen().Contains(text);
+
+		/// <summary>Bob's coins, as his copy has saved them.</summary>
+		public int Coins => File.ReadAllLines(prefs).Select(l => l.Split('\t')).Where(f => f[0] == "coins").Select(f => int.Parse(f[2])).DefaultIfEmpty(0).Single();
 
 		/// <summary>Ends the input, so the runner quits; returns the exceptions its log shows.</summary>
 		public string Close()
