@@ -14,7 +14,7 @@ public class Runner
 	static Runner()
 	{
 		Engine.SceneLoaded += (index, name) => current?.output.WriteLine("scene " + index + " " + name + " loaded");
-		Engine.SceneMissing += name => current?.output.WriteLine("scene " + name + " is missing: no issue has built it yet");
+		Engine.SceneMissing += name => current?.output.WriteLine("scene " + name + " is not in the build");
 	}
 
 	public Runner(TextWriter output) { this.output = output; current = this; }
@@ -94,15 +94,20 @@ public class Runner
 	public void Look()
 	{
 		output.WriteLine("scene: " + Application.loadedLevelName);
+		output.WriteLine("  sound: " + (AudioListener.pause ? "off" : "on"));
+		output.WriteLine("  quality: " + QualitySettings.GetQualityLevel());
 		foreach (GameObject go in Engine.Objects)
 		{
-			// An object shrunk to nothing is off the screen, as the races hide their position text.
+			// An object shrunk to nothing across the screen is off it, as the races hide their position
+			// text; depth does not count, as the map's zoom sets it to zero.
 			Vector3 scale = go.transform.lossyScale;
-			if (!go.activeInHierarchy || scale.x == 0 || scale.y == 0 || scale.z == 0) continue;
+			if (!go.activeInHierarchy || scale.x == 0 || scale.y == 0) continue;
 			if (go.GetComponent<Text>() is Text t && t.enabled) output.WriteLine("  " + go.name + ": " + t.text);
 			if (go.GetComponent<Button>() is Button b && b.enabled) output.WriteLine("  [" + go.name + "]" + (b.interactable ? "" : " (locked)"));
 			if (go.GetComponent<Image>() is Image i && i.enabled && (i.overrideSprite ?? i.sprite) is Sprite s) output.WriteLine("  image " + go.name + ": " + s.name);
 			if (go.GetComponent<Slider>() is Slider sl && sl.enabled) output.WriteLine("  slider " + go.name + ": " + sl.value.ToString(CultureInfo.InvariantCulture));
+			if (go.GetComponent<MapScript>() is MapScript m && m.enabled)
+				output.WriteLine(string.Format(CultureInfo.InvariantCulture, "  map: at ({0}, {1}) zoom {2}", m.Maps.localPosition.x, m.Maps.localPosition.y, m.Maps.localScale.x));
 			if (IsCar(go)) output.WriteLine("  car " + go.name + " at " + go.transform.position);
 		}
 	}

@@ -28,9 +28,9 @@ public class MenuTests
 		Play.Do(commands);
 	}
 
-	/// <summary>The scene was asked for: loaded, or reported missing while no issue has built it.</summary>
+	/// <summary>The scene was asked for: loaded, or reported as not in the build.</summary>
 	static void Asked(int index, string name) =>
-		Assert.Matches("scene (" + index + " " + name + " loaded|(index " + index + "|" + name + ") is missing)", Play.Output.ToString());
+		Assert.Matches("scene (" + index + " " + name + " loaded|(index " + index + "|" + name + ") is not in the build)", Play.Output.ToString());
 
 	/// <summary>Settings kept in a PLAYERPREFS file, so that they last from one start of the app to the next.</summary>
 	static void WithPrefsFile(Action run)
