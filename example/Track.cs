@@ -42,7 +42,8 @@ public static class Track
 		var t = new Loop();
 		t.root = Build.Obj("Track").transform;
 		t.path = Build.Obj("pathgroup", t.root).transform;
-		// The last child is never a steering target; it is the respawn point when the index wraps.
+		// The last child, short of the lap line, is the last steering target and the respawn point
+		// when the index wraps.
 		for (int i = 0; i <= PathPoints; i++)
 		{
 			float deg = i < PathPoints ? i * 360f / PathPoints : 360 - 180f / PathPoints;

@@ -133,12 +133,20 @@ public class AICarControlKnockout : MonoBehaviour
 			{
 				h_value += 0.05f;
 			}
+			else
+			{
+				h_value -= 0.05f;
+			}
 		} 
 		else if (newSteer < -1) 
 		{
 			if (h_value > newSteer - 0.6f) 
 			{
 				h_value -= 0.05f;
+			}
+			else
+			{
+				h_value += 0.05f;
 			}
 		}
 		else 
@@ -150,7 +158,7 @@ public class AICarControlKnockout : MonoBehaviour
 		if (dir.magnitude <= distFromPath) 
 		{
 			currentPathObj++;
-			if (currentPathObj >= path.Count-1) 
+			if (currentPathObj >= path.Count) 
 			{
 				currentPathObj = 0;
 			}
@@ -181,7 +189,7 @@ public class AICarControlKnockout : MonoBehaviour
 			{
 				flag++;
 
-				if(hit.normal.x < 0)
+				if(transform.InverseTransformDirection(hit.normal).x < 0)
 				{
 					sensitivity -= 0.03f;
 				}
@@ -196,7 +204,7 @@ public class AICarControlKnockout : MonoBehaviour
 
 		// The shorter centre probe brakes. brakestatus makes the brake fire only on the first hit,
 		// and a clear probe restores full throttle.
-		if(Physics.Raycast(sensorStartPos, transform.forward , out hit,sensorLength+2))
+		if(Physics.Raycast(sensorStartPos, transform.forward , out hit,sensorLength+2) && hit.transform.gameObject.layer != 9)
 		{
 			if (hit.transform.gameObject.layer != 9)
 			{
@@ -421,11 +429,11 @@ public class AICarControlKnockout : MonoBehaviour
 
 		//Respawn code
 		float wrapAngle = transform.localEulerAngles.z;
-		// localEulerAngles.z runs from 0 to 360, and wrapping maps 300 to -60. A roll past 85
+		// localEulerAngles run from 0 to 360, and wrapping maps 300 to -60. A roll or pitch past 85
 		// either way counts as flipped, as does falling below y -5.
 		wrapAngle = (wrapAngle > 180) ? wrapAngle - 360 : wrapAngle;
 
-		float wrapAngle2 = transform.localEulerAngles.z;
+		float wrapAngle2 = transform.localEulerAngles.x;
 		wrapAngle2 = (wrapAngle2 > 180) ? wrapAngle2 - 360 : wrapAngle2;
 
 		if(transform.position.y < -5 || (int)Mathf.Abs(wrapAngle) > 85 || (int)Mathf.Abs(wrapAngle2) > 85)

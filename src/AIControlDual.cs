@@ -126,12 +126,20 @@ public class AIControlDual : MonoBehaviour
 			{
 				h_value += 0.05f;
 			}
+			else
+			{
+				h_value -= 0.05f;
+			}
 		} 
 		else if (newSteer < -1) 
 		{
 			if (h_value > newSteer - 0.6f) 
 			{
 				h_value -= 0.05f;
+			}
+			else
+			{
+				h_value += 0.05f;
 			}
 		}
 		else 
@@ -143,7 +151,7 @@ public class AIControlDual : MonoBehaviour
 		if (dir.magnitude <= distFromPath) 
 		{
 			currentPathObj++;
-			if (currentPathObj >= path.Count-1) 
+			if (currentPathObj >= path.Count) 
 			{
 				currentPathObj = 0;
 			}
@@ -173,7 +181,7 @@ public class AIControlDual : MonoBehaviour
 			{
 				flag++;
 
-				if(hit.normal.x < 0)
+				if(transform.InverseTransformDirection(hit.normal).x < 0)
 				{
 					sensitivity -= 0.03f;
 				}
@@ -188,7 +196,7 @@ public class AIControlDual : MonoBehaviour
 
 		// The shorter centre probe brakes only on its first hit. A clear probe restores full
 		// throttle.
-		if(Physics.Raycast(sensorStartPos, transform.forward , out hit,sensorLength+2))
+		if(Physics.Raycast(sensorStartPos, transform.forward , out hit,sensorLength+2) && hit.transform.gameObject.layer != 9)
 		{
 			if (hit.transform.gameObject.layer != 9)
 			{
@@ -412,11 +420,11 @@ public class AIControlDual : MonoBehaviour
 
 		//Respawn code
 		float wrapAngle = transform.localEulerAngles.z;
-		// Wrapping maps 300 to -60. A roll past 85 either way, or falling below y -5, triggers a
-		// respawn.
+		// Wrapping maps 300 to -60. A roll or pitch past 85 either way, or falling below y -5,
+		// triggers a respawn.
 		wrapAngle = (wrapAngle > 180) ? wrapAngle - 360 : wrapAngle;
 
-		float wrapAngle2 = transform.localEulerAngles.z;
+		float wrapAngle2 = transform.localEulerAngles.x;
 		wrapAngle2 = (wrapAngle2 > 180) ? wrapAngle2 - 360 : wrapAngle2;
 
 		if(transform.position.y < -5 || (int)Mathf.Abs(wrapAngle) > 85 || (int)Mathf.Abs(wrapAngle2) > 85)

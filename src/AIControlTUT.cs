@@ -93,11 +93,15 @@ public class AIControlTUT : MonoBehaviour
             // target; within ±1 the value is taken directly.
             if(h_value < _steerangle + 0.6f)
                 h_value += 0.05f;
+            else
+                h_value -= 0.05f;
         }
         else if (_steerangle < -1)
         {
             if (h_value > _steerangle - 0.6f)
                 h_value -= 0.05f;
+            else
+                h_value += 0.05f;
         } 
         else
         {
@@ -107,8 +111,8 @@ public class AIControlTUT : MonoBehaviour
         if (relative.magnitude <= distFromPath)// when it crosses targeted object increment for new object
         {
             currentPathObj++;
-            // Wraps to 0 as soon as the index reaches Count - 1.
-            if (currentPathObj >= path.Count-1) currentPathObj = 0;
+            // Wraps to 0 once the last waypoint has been passed.
+            if (currentPathObj >= path.Count) currentPathObj = 0;
         }
     } 
 
@@ -134,8 +138,8 @@ public class AIControlTUT : MonoBehaviour
             if (hit.transform.gameObject.layer != 9)
             {
             flag++;
-                // The side is chosen from the world-space normal, not one relative to the car.
-                if (hit.normal.x < 0)
+                // The side is chosen from the normal as seen from the car.
+                if (transform.InverseTransformDirection(hit.normal).x < 0)
                 {
                     avoidSensitivity -= 0.03f;
                 }
@@ -147,12 +151,12 @@ public class AIControlTUT : MonoBehaviour
             }
         }
         //Front_Center_Sensor_Middle
-        if (Physics.Raycast(sensorStartPos, transform.forward, out hit, (sensorLength + 2)))
+        if (Physics.Raycast(sensorStartPos, transform.forward, out hit, (sensorLength + 2)) && hit.transform.gameObject.layer != 9)
         {
             if (hit.transform.gameObject.layer != 9)
             {
-                // Latched so the brake is applied once per obstacle; a miss on this ray clears the
-                // latch and restores full throttle. A hit on layer 9 changes neither.
+                // Latched so the brake is applied once per obstacle; a miss on this ray, or a hit on
+                // layer 9, clears the latch and restores full throttle.
                 if(!brakestatus)
                 {
                 brakestatus = true;

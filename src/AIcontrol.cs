@@ -110,12 +110,19 @@ if (steerValue > 1f)
 if (h_value < steerValue+0.6f) {
 h_value += 0.05f;
 }
+else {
+h_value -= 0.05f;
+}
 }
 else if (steerValue < -1f)
 {
 if (h_value > steerValue - 0.6f)
 {
 h_value -= 0.05f;
+}
+else
+{
+h_value += 0.05f;
 }
 }
 else
@@ -126,9 +133,9 @@ h_value = steerValue;
 if (relativeVector.magnitude <= distFromPath)
 {
 currentPathObj++;
-// The index wraps to 0 once it reaches Count - 1, so the last path child is never a steering
-// target. It is used only as the respawn point when the index is 0.
-if (currentPathObj >= path.Count - 1)
+// The index wraps to 0 once it passes the last path child, which is also the respawn point when
+// the index is 0.
+if (currentPathObj >= path.Count)
 {
 currentPathObj = 0;
 }
@@ -156,8 +163,8 @@ if (Physics.Raycast(sensorStartPos, transform.forward, out hit, sensorLength + 4
     {
 
         flag++;
-        // The sign of the hit normal's x picks which way to steer away.
-        if (hit.normal.x <0)
+        // The sign of the hit normal's x, seen from the car, picks which way to steer away.
+        if (transform.InverseTransformDirection(hit.normal).x <0)
         {
             avoidSensitivity -= 0.03f;
         }
@@ -169,7 +176,7 @@ if (Physics.Raycast(sensorStartPos, transform.forward, out hit, sensorLength + 4
 }
 
 // Brake if too close
-if (Physics.Raycast(sensorStartPos, transform.forward, out hit, sensorLength +2))
+if (Physics.Raycast(sensorStartPos, transform.forward, out hit, sensorLength +2) && hit.transform.gameObject.layer != 9)
 {
 
 if (hit.transform.gameObject.layer != 9) {

@@ -151,12 +151,12 @@ public class CarCustomScript : MonoBehaviour {
             steeringSensitivity = normalsteeringsensitivity;  //changing back to original Steering Sensitivity
             hbrake = false;
         }
-        // Only feeds the skid check below. With the 45 factor, tilt past about 0.89 at speed over
-        // 10 plays the skid.
+        // Only feeds the skid check below. With the 45 factor, tilt past about 0.89 either way at
+        // speed over 10 plays the skid.
         steering = Mathf.SmoothDamp(steering, Input.acceleration.x, ref vel, smoothTime);
         steering = Mathf.Clamp(steering, -1, 1);
         m_SteerAngle = steering * 45;
-        if (m_SteerAngle>40 && speed>10)
+        if (Mathf.Abs(m_SteerAngle)>40 && speed>10)
         {
             SkidAudio();
         }

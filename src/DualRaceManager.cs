@@ -147,6 +147,7 @@ public class DualRaceManager : MonoBehaviour {  //dual race manager class for ma
                     StartUpCountImage.overrideSprite = startupsprite[2];
                     RaceStart();
                     musicplay = true;
+                    musicSlow = true;
                     positionText.transform.localScale = Vector3.one;
               }
               if ((int)n >=4)

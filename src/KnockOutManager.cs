@@ -168,6 +168,7 @@ public class KnockOutManager : MonoBehaviour {
 				StartUpCountImage.overrideSprite = startupsprite [2];
 				RaceStart ();
 				musicplay = true;
+				musicSlow = true;
 				positionText.transform.localScale = new Vector3(1,1,1);
 			}
 			if ((int)n >= 4) {

@@ -177,7 +177,7 @@ public class MenuScript : MonoBehaviour
             {
             });
         }
-        if (allStoredData[12] > 3 && allStoredData[13] > 3 && allStoredData[14] > 3)
+        if (allStoredData[12] > 3 && allStoredData[13] > 3 && allStoredData[14] > 3 && allStoredData[15] > 3)
         {
             Social.ReportProgress("YOUR_ACHIEVEMENT_ID_4", 100, (bool success) =>
             {

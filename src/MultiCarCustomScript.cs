@@ -277,7 +277,7 @@ public class MultiCarCustomScript : MonoBehaviour {
 		
 		m_SteerAngle = steering*45;
 		
-		if(m_SteerAngle>40 && speed>10)
+		if(Mathf.Abs(m_SteerAngle)>40 && speed>10)
 		{
 			SkidAudio();
 		}

@@ -143,18 +143,19 @@ public class MultiplayerCar : MonoBehaviour
 		}
 		oldrot = newrot;
 		newrot = recieverot;
-		if (oldrot != newrot)
+		if (transform.rotation != Quaternion.Euler (newrot))
 		{
-			// Lerp of 0.3 eases toward the received angles instead of snapping.
-			transform.rotation = Quaternion.Euler (Vector3.Lerp (oldrot, newrot, .3f));
+			// Each frame turns 0.3 of the way that is left toward the received angles instead of
+			// snapping, the short way round.
+			transform.rotation = Quaternion.Slerp (transform.rotation, Quaternion.Euler (newrot), .3f);
 		}
 
 		oldsteer = newsteer;
 		newsteer = recievesteer;
-		if (oldsteer != newsteer)
+		if (WheelTransform [4].transform.localRotation != Quaternion.Euler (newsteer))
 		{
 			Transform directionalWheel = WheelTransform [4].transform;
-			Quaternion handleDirection=Quaternion.Euler (Vector3.Lerp (oldsteer, newsteer, .3f));
+			Quaternion handleDirection=Quaternion.Slerp (directionalWheel.localRotation, Quaternion.Euler (newsteer), .3f);
 			WheelTransform[5].transform.localRotation=handleDirection;
 			directionalWheel.localRotation = handleDirection;
 

@@ -184,6 +184,7 @@ public class MultiplayerRacemanger : MonoBehaviour {
 				startgo = true;
 				StartUpCountImage.overrideSprite = startupsprite[2];
 				musicplay = true;
+				musicSlow = true;
 				positionText.transform.localScale = new Vector3(1, 1, 1);
 				// Cars stay frozen until this point, so no one can move before the last sprite
 				// shows.

@@ -42,6 +42,7 @@ public class MultiplayerUserControl : MonoBehaviour {
 	public GameObject positionText;
 	public Image wrongway;
 	float vel = 0.1f;
+	float verticalVel = 0.1f;
 	float smoothTime = 0.04f;
 	
 	private byte[] playerData;
@@ -187,8 +188,7 @@ public class MultiplayerUserControl : MonoBehaviour {
 			handbrake = handbrakestatus;
 		}else if(mobile && control == 1){
 			horizontal = Mathf.SmoothDamp(horizontal, h_steering, ref vel, smoothTime);
-			// Both smoothings share vel, so steering and throttle affect each other's damping.
-			vertical = Mathf.SmoothDamp(vertical, v_accel, ref vel, smoothTime);
+			vertical = Mathf.SmoothDamp(vertical, v_accel, ref verticalVel, smoothTime);
 			handbrake = handbrakestatus;
 		}
 		else{
@@ -246,12 +246,12 @@ public class MultiplayerUserControl : MonoBehaviour {
 		float zVal = transform.localEulerAngles.z;
 		
 		zVal = zVal>180?zVal-360:zVal;
-		float zVal1 = transform.localEulerAngles.z;
+		float zVal1 = transform.localEulerAngles.x;
 		
 		zVal1 = zVal1>180?zVal1-360:zVal1;
 		
-		// Falling under y -5 or rolling beyond 30 degrees counts as a crash; norespwan makes sure
-		// only one respawn is queued per crash.
+		// Falling under y -5 or rolling or pitching beyond 30 degrees counts as a crash;
+		// norespwan makes sure only one respawn is queued per crash.
 		if(transform.position.y<-5 || (int)Mathf.Abs(zVal) > 30 || (int)Mathf.Abs(zVal1) > 30){
 			
 			if(!norespwan){

@@ -119,6 +119,9 @@ public class QuickAIControl : MonoBehaviour
             if(h_value < newSteer + 0.6f)
             {
                 h_value += 0.05f;
+            }else
+            {
+                h_value -= 0.05f;
             }
             
         }else if(newSteer< -1)
@@ -126,6 +129,9 @@ public class QuickAIControl : MonoBehaviour
             if(h_value > newSteer - 0.6f)
             {
                 h_value -= 0.05f;
+            }else
+            {
+                h_value += 0.05f;
             }
             
         }else
@@ -137,8 +143,8 @@ public class QuickAIControl : MonoBehaviour
         if(offsetSteerPos.magnitude <= distFromPath)
         {
             currentPathObj += 1;
-            // The index wraps to 0 when it reaches the last index.
-            if(currentPathObj >= path.Count-1)
+            // The index wraps to 0 once it has passed the last index.
+            if(currentPathObj >= path.Count)
             {
                 currentPathObj = 0;
             }
@@ -170,13 +176,13 @@ public class QuickAIControl : MonoBehaviour
         
 
         // Layer 9 is ignored by every sensor. This long centre ray picks its steer direction from
-        // the sign of the world-space x of the hit normal.
+        // the sign of the hit normal's x as seen from the car.
         if (Physics.Raycast(sensorStartPos, 
                             transform.forward, out hit,
                             sensorLength+4 )&& hit.transform.gameObject.layer != 9)
         {
             flag += 1;
-            if(hit.normal.x < 0)
+            if(transform.InverseTransformDirection(hit.normal).x < 0)
             {
                 avoidSensitvity -= 0.03f;
             
@@ -192,7 +198,7 @@ public class QuickAIControl : MonoBehaviour
         // ray restores full throttle.
         if (Physics.Raycast(sensorStartPos,
                             transform.forward, out hit,
-                            sensorLength+2 ))
+                            sensorLength+2 )&& hit.transform.gameObject.layer != 9)
         {
             if(hit.transform.gameObject.layer != 9)
             {
@@ -407,10 +413,10 @@ public class QuickAIControl : MonoBehaviour
         car.Move(accel, h, handbrake);
         float angReset = transform.localEulerAngles.z;
         // localEulerAngles.z is in [0, 360). It is mapped to (-180, 180], so 350 becomes -10 and
-        // roll can be compared with 85.
+        // roll and pitch can be compared with 85.
         angReset = angReset > 180 ? angReset - 360 : angReset;
 
-        float angReset2 = transform.localEulerAngles.z;
+        float angReset2 = transform.localEulerAngles.x;
         angReset2 = angReset2 > 180 ? angReset2 - 360 : angReset2;
         if(transform.position.y< -5 || (int)Mathf.Abs(angReset) > 85 || (int)Mathf.Abs(angReset2) >85)
         {

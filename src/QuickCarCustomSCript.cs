@@ -258,7 +258,7 @@ public class QuickCarCustomSCript : MonoBehaviour
         steering = Mathf.Clamp(steering, -1, 1);
 
         m_SteerAngle = steering * 45f;
-        if (m_SteerAngle > 40 && speed > 10)
+        if (Mathf.Abs(m_SteerAngle) > 40 && speed > 10)
         {
             SkidAudio();
         }

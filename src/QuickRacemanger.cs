@@ -195,6 +195,7 @@ public class QuickRacemanger : MonoBehaviour {
 				RaceStart ();
 				// Starts fading the theme back in after the fade-out in SoundManaging.
 				musicplay = true;
+				musicSlow = true;
                 positionText.transform.localScale = Vector3.one;
             }
 

@@ -16,6 +16,7 @@ public class QuickUserControl : MonoBehaviour
     public GameObject[] contObj;
     bool handbrakestatus;
     float vel = 0.1f;
+    float verticalVel = 0.1f;
     float smoothTime = 0.04f;
     private float vertical, horizontal;
 
@@ -197,9 +198,7 @@ public class QuickUserControl : MonoBehaviour
         else if (mobile && control == 1)
         {
             horizontal = Mathf.SmoothDamp(horizontal, h_steering, ref vel, smoothTime);
-            // This shares vel with the steering SmoothDamp above, so the two axes disturb each
-            // other's smoothing.
-            vertical = Mathf.SmoothDamp(vertical, v_accel, ref vel, smoothTime);
+            vertical = Mathf.SmoothDamp(vertical, v_accel, ref verticalVel, smoothTime);
             handbrake = handbrakestatus;
         }
 
@@ -265,10 +264,10 @@ public class QuickUserControl : MonoBehaviour
         float zAngle1 = transform.localEulerAngles.z;
         zAngle1 = (zAngle1 > 180) ? zAngle1 - 360 : zAngle1;
 
-        float rZAngle = transform.localEulerAngles.z;
+        float rZAngle = transform.localEulerAngles.x;
         rZAngle = (rZAngle > 180) ? rZAngle - 360 : rZAngle;
 
-        // Falling below y = -5 or rolling past 30 degrees counts as a wreck.
+        // Falling below y = -5 or rolling or pitching past 30 degrees counts as a wreck.
         if (transform.position.y < -5 || (int)Mathf.Abs(zAngle1) > 30 || (int)Mathf.Abs(rZAngle) > 30)
         {
             // norespwan makes sure only one Respawn is scheduled per wreck.

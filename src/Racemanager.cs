@@ -49,6 +49,8 @@ public class Racemanager : MonoBehaviour {
 			theme.volume += 0.1f * Time.deltaTime;
 			if (theme.volume >= 0.9) {
 				musicplay = false;
+				// Deactivating this object ends its Update, so it waits until the music is back up.
+				gameObject.SetActive (false);
 			}
 		}
 
@@ -75,14 +77,12 @@ public class Racemanager : MonoBehaviour {
 				startup.overrideSprite = startupsprite [2];
 				startCars ();
 				musicplay = true;
+				musicSlow = true;
 			}
 
 			if ((int)n >= 4) {
 				startup.enabled = false;
 				start = false;
-				// Deactivating this object ends its Update, so the music fade-in stops wherever it
-				// has reached.
-				gameObject.SetActive (false);
 				aapplyaccel.SetActive (false);
 			}
 		}

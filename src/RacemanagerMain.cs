@@ -389,6 +389,7 @@ public class RacemanagerMain : MonoBehaviour {
 				StartUpCountImage.overrideSprite = startupsprite [2];
 				RaceStart ();
 				musicplay = true;
+				musicSlow = true;
 
 				positionText.transform.localScale = Vector3.one;
 

@@ -29,9 +29,12 @@ public class Tutorialmanager : MonoBehaviour {
 	public void SkipTutorial()
 	{
 		// CamReset and CamPosition each flip cam, so skipping from the start ends on camObj[0].
-		// Needs at least eight tut entries and two arrows.
+		// Needs at least eight tut entries and two arrows. The camera prompt and the tilt steps
+		// are off after a skip.
+		CancelInvoke("CamChange");
 		CamReset();
 		CamPosition();
+		steeringStatus = false;
 		tutFinishButton();
 	}
 

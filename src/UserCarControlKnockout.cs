@@ -54,6 +54,7 @@ public class UserCarControlKnockout : MonoBehaviour
 
 
     private float vel = 0.1F;
+    private float verticalVel = 0.1F;
     private float smoothTime = 0.04F;
 
     CarCustomScript car;
@@ -225,7 +226,7 @@ public class UserCarControlKnockout : MonoBehaviour
         else if (mobile && control == 1)
         {
             horizontal = Mathf.SmoothDamp(horizontal, h_steering, ref vel, smoothTime);
-            vertical = Mathf.SmoothDamp(vertical, v_accel, ref vel, smoothTime);
+            vertical = Mathf.SmoothDamp(vertical, v_accel, ref verticalVel, smoothTime);
             handbrake = handbrakestatus;
         }
         else
@@ -297,7 +298,7 @@ public class UserCarControlKnockout : MonoBehaviour
         // than a 350° roll.
         Z_Axis = (Z_Axis > 180) ? Z_Axis - 360 : Z_Axis;
 
-        float X_Axis = transform.localEulerAngles.z;
+        float X_Axis = transform.localEulerAngles.x;
         X_Axis = (X_Axis > 180) ? X_Axis - 360 : X_Axis;
 
         // Falling below y -5 or leaning more than 30° counts as a crash.

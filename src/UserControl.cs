@@ -287,7 +287,7 @@ public class UserControl : MonoBehaviour
         // Maps 0–360 to signed tilt, so 350 becomes -10.
         Z_Axis = (Z_Axis > 180) ? Z_Axis - 360 : Z_Axis;
 
-        float X_Axis = transform.localEulerAngles.z;
+        float X_Axis = transform.localEulerAngles.x;
         X_Axis = (X_Axis > 180) ? X_Axis - 360 : X_Axis;
 
         // Falling below y -5 or leaning more than 30° counts as a crash.

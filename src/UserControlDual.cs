@@ -49,6 +49,7 @@ public class UserControlDual : MonoBehaviour
 
 
     private float vel = 0.1F;
+    private float verticalVel = 0.1F;
     private float smoothTime = 0.04F;
 
     CarCustomScript car;
@@ -213,7 +214,7 @@ public class UserControlDual : MonoBehaviour
         else if (mobile && control == 1)
         {
             horizontal = Mathf.SmoothDamp(horizontal, h_steering, ref vel, smoothTime);
-            vertical = Mathf.SmoothDamp(vertical, v_accel, ref vel, smoothTime);
+            vertical = Mathf.SmoothDamp(vertical, v_accel, ref verticalVel, smoothTime);
             handbrake = handbrakestatus;
         }
         else
@@ -283,7 +284,7 @@ public class UserControlDual : MonoBehaviour
         // Maps 0–360 to signed tilt, so 350 becomes -10.
         Z_Axis = (Z_Axis > 180) ? Z_Axis - 360 : Z_Axis;
 
-        float X_Axis = transform.localEulerAngles.z;
+        float X_Axis = transform.localEulerAngles.x;
         X_Axis = (X_Axis > 180) ? X_Axis - 360 : X_Axis;
 
         if (transform.position.y < -5.0f || (int)Mathf.Abs(Z_Axis) > 30 || (int)Mathf.Abs(X_Axis) > 30)

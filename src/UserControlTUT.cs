@@ -20,6 +20,7 @@ public class UserControlTUT : MonoBehaviour
     public Vector3 respawPositionVec;
 
     private float vel = 0.1F;
+    private float verticalVel = 0.1F;
     private float smoothTime = 0.04F;
 
     CarCustomScript car;
@@ -148,7 +149,7 @@ public class UserControlTUT : MonoBehaviour
         else if (mobile && control == 1)
         {
             horizontal = Mathf.SmoothDamp(horizontal, h_steering, ref vel, smoothTime);
-            vertical = Mathf.SmoothDamp(vertical, v_accel, ref vel, smoothTime);
+            vertical = Mathf.SmoothDamp(vertical, v_accel, ref verticalVel, smoothTime);
             handbrake = handbrakestatus;
         }
         else
@@ -201,7 +202,7 @@ public class UserControlTUT : MonoBehaviour
         // Maps 0–360 to signed tilt, so 350 becomes -10.
         Z_Axis = (Z_Axis > 180) ? Z_Axis - 360 : Z_Axis;
 
-        float X_Axis = transform.localEulerAngles.z;
+        float X_Axis = transform.localEulerAngles.x;
         X_Axis = (X_Axis > 180) ? X_Axis - 360 : X_Axis;
 
         // Falling below y -5 or leaning more than 30° counts as a crash.

@@ -197,6 +197,9 @@ public class KnockoutDualTests
 		Vector3 last = Obj("marker11").transform.position, next = Obj("marker0").transform.position;
 		Assert.True(Vector3.Distance(car.position, last) < 1, car.position.ToString());
 		Assert.True(Vector3.Dot(car.forward, (next - last).normalized) > 0.99f);
+		car.eulerAngles = new Vector3(40, 0, 0);
+		Play.Do("wait 0.1");
+		Assert.True(Shown("Explosion"));
 	}
 
 	// In both modes: full steering on the buttons held past 0.7 s pulls the handbrake, which shows the skids.
@@ -213,6 +216,9 @@ public class KnockoutDualTests
 		Assert.True(skid.activeSelf);
 		Play.Do("release right", "wait 0.2");
 		Assert.False(skid.activeSelf);
+		// Throttle held all along does not slow the steering to full left.
+		Play.Do("hold left", "wait 0.95");
+		Assert.True(skid.activeSelf);
 	}
 
 	// In both modes: an AI car brakes in the Brake60 zone, brakes for what its centre sensor sees, backs away when
@@ -245,5 +251,8 @@ public class KnockoutDualTests
 		Transform back = Obj("path" + (target == 0 ? Track.PathPoints : target - 1)).transform;
 		Assert.Equal(back.position, ai.position);
 		Assert.Equal(back.rotation.eulerAngles, ai.eulerAngles);
+		ai.eulerAngles = new Vector3(88, 0, 0);
+		Engine.Frame();
+		Assert.Equal(0, ai.eulerAngles.x);
 	}
 }

@@ -334,12 +334,12 @@ public class MenuTests
 	[InlineData(5, 2)]
 	[InlineData(12, 3)]
 	[InlineData(15, 4)]
-	[InlineData(16, 5)]
-	public void EachAchievementNeedsFirstPlaceInAllItsLevels(int second, int achievement)
+	[InlineData(16, 4, 5)]
+	public void EachAchievementNeedsFirstPlaceInAllItsLevels(int second, int achievement, int last = 0)
 	{
 		Menu(string.Join(" ", Enumerable.Range(1, 16).Select(i => "Level" + i + "=" + (i == second ? 3 : 4))));
 		string screens = Screens("tap Achievement");
-		for (int a = 1; a <= 5; a++) Assert.Equal(a != achievement, screens.Contains("YOUR_ACHIEVEMENT_ID_" + a + ":"));
+		for (int a = 1; a <= 5; a++) Assert.Equal(a != achievement && a != last, screens.Contains("YOUR_ACHIEVEMENT_ID_" + a + ":"));
 	}
 
 	[Fact]

@@ -262,6 +262,10 @@ public class MultiplayerTests : IDisposable
 		Assert.Equal(6, rival.WheelTransform[5].transform.localEulerAngles.y, 3);
 		Play.Do("wait 0.05");
 		Assert.NotEqual(checks[2].position, rival.transform.position);
+		// Each frame turns it on toward the heading and steering received, the short way round from 269.
+		Play.Do("wait 0.5");
+		Assert.InRange(rival.transform.eulerAngles.y, 89.8f, 90.2f);
+		Assert.InRange(rival.WheelTransform[5].transform.localEulerAngles.y, 19.8f, 20.2f);
 
 		// Over the line, round three times and over it again: the rival finishes and Ann loses, with no prize.
 		int coins = PlayerPrefs.GetInt("coins");
@@ -271,6 +275,9 @@ public class MultiplayerTests : IDisposable
 		Assert.Contains("Prize: $0", screen);
 		Assert.Equal(coins, PlayerPrefs.GetInt("coins"));
 		Assert.False(Control.enabled);
+		// Started before the theme had faded out, the theme comes back up to 0.9.
+		Play.Do("wait 3");
+		Assert.InRange(Play.Get<AudioSource>("ThemeSong").volume, 0.9f, 0.91f);
 	}
 
 	/// <summary>Bob's car, by his messages, over the line, round three times and over it again; each place is sent before each of six frames, over what his copy sends.</summary>

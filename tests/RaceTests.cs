@@ -197,6 +197,10 @@ public class RaceTests
 		Play.Do("wait 0.05");
 		Transform point = Get<AIcontrol>("AICar3").pathgroup.Cast<Transform>().OrderBy(p => Vector3.Distance(p.position, ai.position)).First();
 		Assert.True(Vector3.Distance(point.position, ai.position) < 1 && Vector3.Dot(point.forward, ai.forward) > 0.99f, "AI at " + ai.position);
+		// Pitched past 30 degrees, end over end, the player's car is wrecked too.
+		Player.Rotate(40, 0, 0);
+		Play.Do("wait 0.1");
+		Assert.True(Shown("Explosion"));
 	}
 
 	[Fact]
@@ -252,5 +256,57 @@ public class RaceTests
 		Assert.True(car1.speed > 40);
 		Until(() => car1.carcurrspeed < 100, 2);
 		Assert.True(inZone());
+	}
+
+	// Heading along -z, the centre sensor sees the near side of a wall ahead on the car's right, a face turned
+	// toward the car's left: the AI steers left, away from it.
+	[Fact]
+	public void AiSteersAwayFromTheFaceItsCentreSensorSees()
+	{
+		Race("Level1", false);
+		Transform ai = Obj("AICar5").transform, wall = Obj("Obstacle").transform;
+		Vector3 at = new Vector3(Track.R, 0, 0);
+		ai.position = at;
+		ai.rotation = Track.Heading(200);
+		wall.position = at + new Vector3(-6.5f, 0, -12.5f);
+		wall.GetComponent<BoxCollider>().size = new Vector3(7, 3, 15);
+		Play.Do("wait 3.1");
+		float wheel = Car("AICar5").wheelTransform[4].transform.localEulerAngles.y;
+		Assert.True(wheel > 180, "wheel at " + wheel);
+	}
+
+	// Each AI drives to every path point in turn, the last included, then round again; with stop set it holds
+	// the handbrake on its way to the last point.
+	[Theory]
+	[InlineData("Level1")]
+	[InlineData("Level3")]
+	[InlineData("Level4")]
+	[InlineData("QuickEasy")]
+	[InlineData("Tutorial")]
+	public void AnAiCarDrivesToTheLastPathPointAndBrakesOnItsWayThereWhenToldToStop(string scene)
+	{
+		if (scene == "Tutorial") { Play.Start(); Play.Do("wait 0.1", "tap SkipTutorial", "tap taptostart"); }
+		else Race(scene, false);
+		GameObject ai = Obj("AICar1");
+		dynamic control = ai.GetComponentsInChildren<MonoBehaviour>().First(b => b.GetType().GetField("stop") != null);
+		control.stop = true;
+		dynamic car = (MonoBehaviour)ai.GetComponent<CarCustomScript>() ?? ai.GetComponent<QuickCarCustomSCript>();
+		Until(() => control.currentPathObj == Track.PathPoints, 20);
+		float speed = car.speed;
+		Until(() => control.currentPathObj == 0, 2);
+		Assert.True(car.speed < speed - 5, "speed " + speed + " to " + car.speed);
+	}
+
+	// Started at once, before the theme has faded out, the theme still comes back up to 0.9 after the start.
+	[Theory]
+	[InlineData("Level1")]
+	[InlineData("Level3")]
+	[InlineData("Level4")]
+	[InlineData("QuickEasy")]
+	public void TheThemeComesBackUpAfterAQuickStart(string scene)
+	{
+		Race(scene, false);
+		Play.Do("wait 10");
+		Assert.InRange(Get<AudioSource>("ThemeSong").volume, 0.9f, 0.91f);
 	}
 }

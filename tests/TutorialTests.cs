@@ -138,8 +138,12 @@ public class TutorialTests
 	{
 		Play.Start();
 		Play.Do(new[] { new[] { "wait 0.1" }, new[] { "wait 2.1", "tap CamPosition" }, new[] { "wait 2.1", "tap CamPosition", "tilt -0.6", "wait 0.5" } }[stage]);
-		// Skipped before 2 s, the camera prompt still comes, inside the hidden tutorial panel.
+		// After a skip the camera prompt never comes, and tilting steers without the tutorial's steps.
 		Play.Do("tap SkipTutorial", "wait 2.5");
+		bool chase = Obj("ChaseCamera").activeSelf;
+		Play.Do("tilt -0.6", "wait 0.5", "tilt 0.6", "wait 0.5");
+		Assert.False(Get<Button>("CamPosition").interactable || Obj("arrow0").activeSelf || Obj("arrow1").activeSelf);
+		Assert.Equal(chase, Obj("ChaseCamera").activeSelf);
 		string s = Play.Look();
 		foreach (string shown in new[] { "[taptostart]", "image accel", "image handbrake", "[pause]" }) Assert.Contains(shown, s);
 		foreach (string gone in new[] { "tuttext", "arrow", "tuthand", "[CamPosition]", "[SkipTutorial]", "[tutFinishButton]" }) Assert.DoesNotContain(gone, s);
@@ -164,7 +168,11 @@ public class TutorialTests
 		}
 		Assert.DoesNotContain("Countdown", Play.Look());
 		Assert.DoesNotContain("ApplyAccel", Play.Look());
-		Assert.False(Obj("Racemanager").activeSelf);
+		// The manager stays on while the theme comes back up, and turns itself off at 0.9.
+		AudioSource theme = Get<AudioSource>("ThemeSong");
+		Assert.True(Obj("Racemanager").activeSelf && theme.volume < 0.9f);
+		Play.Do("wait 3");
+		Assert.True(!Obj("Racemanager").activeSelf && theme.volume >= 0.9f);
 	}
 
 	[Fact]
@@ -204,6 +212,10 @@ public class TutorialTests
 		Assert.Equal(Track.PlayerSlot, car.transform.position);
 		Assert.True(car.transform.forward.z > 0.999f && car.transform.up.y > 0.999f);
 		Assert.False(boom.activeSelf);
+		car.transform.Rotate(40, 0, 0);
+		Play.Do("wait 0.1");
+		Assert.True(boom.activeSelf);
+		Play.Do("wait 2");
 		Vector3 respawn = Obj("RespawnPosition").transform.position;
 		car.transform.position = respawn + new Vector3(0, 0, -30);
 		Play.Do("wait 0.1");

@@ -166,7 +166,7 @@ namespace UnityEngine
 		static void RunInvokes(MonoBehaviour b)
 		{
 			foreach (var inv in b.invokes.ToArray())
-				if (inv.due <= Time.time && !b.destroyed) { b.invokes.Remove(inv); Call(b, inv.method); }
+				if (inv.due <= Time.time && !b.destroyed && b.invokes.Remove(inv)) Call(b, inv.method);
 		}
 
 		static void RunCoroutines(MonoBehaviour b)

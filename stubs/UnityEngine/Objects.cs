@@ -127,6 +127,7 @@ namespace UnityEngine
 
 		/// <summary>Calls the named method once Time.time has moved on by time seconds.</summary>
 		public void Invoke(string methodName, float time) => invokes.Add((methodName, Time.time + time));
+		public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
 
 		public Coroutine StartCoroutine(string methodName)
 		{
@@ -187,6 +188,7 @@ namespace UnityEngine
 			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
 			return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
 		}
+		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public Vector3 position
 		{
