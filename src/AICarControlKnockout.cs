@@ -85,14 +85,14 @@ public class AICarControlKnockout : MonoBehaviour
 	{
 		// GetComponentsInChildren also returns the group itself, which is skipped. The children
 		// keep hierarchy order, and that order is the checkpoint order.
-		Transform[] pathTransforms = lapanalyzegroup.GetComponentsInChildren<Transform> ();
+		Transform[] lapTransforms = lapanalyzegroup.GetComponentsInChildren<Transform> ();
 		lapanalyze = new List<Transform> ();
 
-		for (int i = 0; i < pathTransforms.Length; i++) 
+		for (int i = 0; i < lapTransforms.Length; i++) 
 		{
-			if (pathTransforms [i] != lapanalyzegroup.transform) 
+			if (lapTransforms [i] != lapanalyzegroup.transform) 
 			{
-				lapanalyze.Add (pathTransforms [i]);
+				lapanalyze.Add (lapTransforms [i]);
 			}
 		}
 	}
@@ -175,8 +175,8 @@ public class AICarControlKnockout : MonoBehaviour
 		float sensitivity = 0;
 		Vector3 sensorStartPos;
 		RaycastHit hit;
-		Vector3 frontRSensorPos = Quaternion.AngleAxis (frontSensorAngle, transform.up) * transform.forward;
-		Vector3 frontLSensorPos = Quaternion.AngleAxis (-frontSensorAngle, transform.up) * transform.forward;
+		Vector3 frontRSensorDir = Quaternion.AngleAxis (frontSensorAngle, transform.up) * transform.forward;
+		Vector3 frontLSensorDir = Quaternion.AngleAxis (-frontSensorAngle, transform.up) * transform.forward;
 
 
 		//Draw inner sensor first
@@ -257,7 +257,7 @@ public class AICarControlKnockout : MonoBehaviour
 		//Draw Sensors 60 Degree
 		//Draws front right sensor 60 degree
 		sensorStartPos += transform.right * frontSensorSideDist;
-		if(Physics.Raycast(sensorStartPos, frontRSensorPos, out hit,sensorLength+1 ))
+		if(Physics.Raycast(sensorStartPos, frontRSensorDir, out hit,sensorLength+1 ))
 		{
 			if (hit.transform.gameObject.layer != 9) 
 			{
@@ -280,7 +280,7 @@ public class AICarControlKnockout : MonoBehaviour
 		sensorStartPos = transform.position;
 		sensorStartPos += transform.forward * frontSensorStartPoint;
 		sensorStartPos -= transform.right * frontSensorSideDist;
-		if(Physics.Raycast(sensorStartPos, frontLSensorPos, out hit,sensorLength+1 ))
+		if(Physics.Raycast(sensorStartPos, frontLSensorDir, out hit,sensorLength+1 ))
 		{
 			if (hit.transform.gameObject.layer != 9) 
 			{
@@ -428,15 +428,15 @@ public class AICarControlKnockout : MonoBehaviour
 		car.Move(accel, h, handbrake);
 
 		//Respawn code
-		float wrapAngle = transform.localEulerAngles.z;
+		float zRot = transform.localEulerAngles.z;
 		// localEulerAngles run from 0 to 360, and wrapping maps 300 to -60. A roll or pitch past 85
 		// either way counts as flipped, as does falling below y -5.
-		wrapAngle = (wrapAngle > 180) ? wrapAngle - 360 : wrapAngle;
+		zRot = (zRot > 180) ? zRot - 360 : zRot;
 
-		float wrapAngle2 = transform.localEulerAngles.x;
-		wrapAngle2 = (wrapAngle2 > 180) ? wrapAngle2 - 360 : wrapAngle2;
+		float xRot = transform.localEulerAngles.x;
+		xRot = (xRot > 180) ? xRot - 360 : xRot;
 
-		if(transform.position.y < -5 || (int)Mathf.Abs(wrapAngle) > 85 || (int)Mathf.Abs(wrapAngle2) > 85)
+		if(transform.position.y < -5 || (int)Mathf.Abs(zRot) > 85 || (int)Mathf.Abs(xRot) > 85)
 		{
 			Respawn ();
 		}

@@ -78,14 +78,14 @@ public class AIControlDual : MonoBehaviour
 
 	void GetlapAnalyze ()
 	{
-		Transform[] pathTransforms = lapanalyzegroup.GetComponentsInChildren<Transform> ();
+		Transform[] lapTransforms = lapanalyzegroup.GetComponentsInChildren<Transform> ();
 		lapanalyze = new List<Transform> ();
 
-		for (int i = 0; i < pathTransforms.Length; i++) 
+		for (int i = 0; i < lapTransforms.Length; i++) 
 		{
-			if (pathTransforms [i] != lapanalyzegroup.transform) 
+			if (lapTransforms [i] != lapanalyzegroup.transform) 
 			{
-				lapanalyze.Add (pathTransforms [i]);
+				lapanalyze.Add (lapTransforms [i]);
 			}
 		}
 	}
@@ -167,8 +167,8 @@ public class AIControlDual : MonoBehaviour
 		float sensitivity = 0;
 		Vector3 sensorStartPos;
 		RaycastHit hit;
-		Vector3 frontRSensorPos = Quaternion.AngleAxis (frontSensorAngle, transform.up) * transform.forward;
-		Vector3 frontLSensorPos = Quaternion.AngleAxis (-frontSensorAngle, transform.up) * transform.forward;
+		Vector3 frontRSensorDir = Quaternion.AngleAxis (frontSensorAngle, transform.up) * transform.forward;
+		Vector3 frontLSensorDir = Quaternion.AngleAxis (-frontSensorAngle, transform.up) * transform.forward;
 
 
 		//Draw inner sensor first
@@ -249,7 +249,7 @@ public class AIControlDual : MonoBehaviour
 		//Draw Sensors 60 Degree
 		//Draws front right sensor 60 degree
 		sensorStartPos += transform.right * frontSensorSideDist;
-		if(Physics.Raycast(sensorStartPos, frontRSensorPos, out hit,sensorLength+1 ))
+		if(Physics.Raycast(sensorStartPos, frontRSensorDir, out hit,sensorLength+1 ))
 		{
 			if (hit.transform.gameObject.layer != 9) 
 			{
@@ -272,7 +272,7 @@ public class AIControlDual : MonoBehaviour
 		sensorStartPos = transform.position;
 		sensorStartPos += transform.forward * frontSensorStartPoint;
 		sensorStartPos -= transform.right * frontSensorSideDist;
-		if(Physics.Raycast(sensorStartPos, frontLSensorPos, out hit,sensorLength+1 ))
+		if(Physics.Raycast(sensorStartPos, frontLSensorDir, out hit,sensorLength+1 ))
 		{
 			if (hit.transform.gameObject.layer != 9) 
 			{
@@ -419,15 +419,15 @@ public class AIControlDual : MonoBehaviour
 		car.Move(accel, h, handbrake);
 
 		//Respawn code
-		float wrapAngle = transform.localEulerAngles.z;
+		float zRot = transform.localEulerAngles.z;
 		// Wrapping maps 300 to -60. A roll or pitch past 85 either way, or falling below y -5,
 		// triggers a respawn.
-		wrapAngle = (wrapAngle > 180) ? wrapAngle - 360 : wrapAngle;
+		zRot = (zRot > 180) ? zRot - 360 : zRot;
 
-		float wrapAngle2 = transform.localEulerAngles.x;
-		wrapAngle2 = (wrapAngle2 > 180) ? wrapAngle2 - 360 : wrapAngle2;
+		float xRot = transform.localEulerAngles.x;
+		xRot = (xRot > 180) ? xRot - 360 : xRot;
 
-		if(transform.position.y < -5 || (int)Mathf.Abs(wrapAngle) > 85 || (int)Mathf.Abs(wrapAngle2) > 85)
+		if(transform.position.y < -5 || (int)Mathf.Abs(zRot) > 85 || (int)Mathf.Abs(xRot) > 85)
 		{
 			Respawn ();
 		}

@@ -67,9 +67,9 @@ public class AIControlTUT : MonoBehaviour
     {    
         // Returns pathgroup's own Transform plus all descendants in hierarchy order. That order is
         // the lap order, and the filter below drops pathgroup itself.
-        Transform[] gameobjects = pathgroup.GetComponentsInChildren<Transform>();
+        Transform[] pathTransforms = pathgroup.GetComponentsInChildren<Transform>();
         path = new List<Transform>();
-        foreach (Transform obj in gameobjects)
+        foreach (Transform obj in pathTransforms)
         {
             if (obj != pathgroup)
             {
@@ -81,7 +81,7 @@ public class AIControlTUT : MonoBehaviour
     void GetSteer()
     {       
         // The target takes the car's own height, so only the horizontal offset affects steering.
-        Vector3 relative = transform.InverseTransformPoint(new Vector3(path[(int)currentPathObj].position.x, transform.position.y, path[currentPathObj].position.z));
+        Vector3 relative = transform.InverseTransformPoint(new Vector3(path[currentPathObj].position.x, transform.position.y, path[currentPathObj].position.z));
         // relative.x / magnitude lies in -1..1, which bounds the angle to ±maxsteer; a target at
         // local (3, 0, 4) gives 30 * 3/5 = 18.
         float _steerangle = maxsteer * (relative.x / relative.magnitude);
@@ -126,9 +126,9 @@ public class AIControlTUT : MonoBehaviour
         RaycastHit hit;
  
         //Front right sensor direction
-        Vector3 sensorDirection1 = Quaternion.AngleAxis(frontSensorAngle, transform.up) * transform.forward;
+        Vector3 frontRSensorDir = Quaternion.AngleAxis(frontSensorAngle, transform.up) * transform.forward;
         //Front left sensor direction
-        Vector3 sensorDirection2 = Quaternion.AngleAxis(-frontSensorAngle, transform.up) * transform.forward;
+        Vector3 frontLSensorDir = Quaternion.AngleAxis(-frontSensorAngle, transform.up) * transform.forward;
  
         sensorStartPos = transform.position;
         sensorStartPos += transform.forward * frontSensorStartPoint;
@@ -198,7 +198,7 @@ public class AIControlTUT : MonoBehaviour
         sensorStartPos += transform.right * frontSensorSideDist;
         // The straight fallback ray runs only when this angled ray hits nothing at all; a hit on
         // layer 9 still skips it.
-        if (Physics.Raycast(sensorStartPos, sensorDirection1, out hit, sensorLength + 1))
+        if (Physics.Raycast(sensorStartPos, frontRSensorDir, out hit, sensorLength + 1))
         {
             if (hit.transform.gameObject.layer != 9)
             {
@@ -222,7 +222,7 @@ public class AIControlTUT : MonoBehaviour
         // front-right sensor.
         sensorStartPos += transform.forward * frontSensorStartPoint;
         sensorStartPos -= transform.right * frontSensorSideDist;
-        if (Physics.Raycast(sensorStartPos, sensorDirection2, out hit, sensorLength + 1))
+        if (Physics.Raycast(sensorStartPos, frontLSensorDir, out hit, sensorLength + 1))
         {
             if (hit.transform.gameObject.layer != 9)
             {

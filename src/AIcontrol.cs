@@ -85,11 +85,11 @@ Transform[] pathTransforms = pathgroup.GetComponentsInChildren<Transform>();
 
 // Add path to a list
 path = new List<Transform>();
-foreach (Transform path2 in pathTransforms)
+foreach (Transform waypoint in pathTransforms)
 {
-if (path2 != pathgroup)
+if (waypoint != pathgroup)
 {
-path.Add(path2);
+path.Add(waypoint);
 }
 }
 }

@@ -72,14 +72,14 @@ public class QuickAIControl : MonoBehaviour
     {
         // GetComponentsInChildren also returns the group's own Transform, so it is filtered out.
         // Descendants come back in hierarchy order, which sets the checkpoint order.
-        var p = lapanalyzegroup.GetComponentsInChildren<Transform>();
+        var checkpoints = lapanalyzegroup.GetComponentsInChildren<Transform>();
         lapanalyze = new List<Transform>();
                
-        foreach (var i in p)
+        foreach (var checkpoint in checkpoints)
         {
-            if (i != lapanalyzegroup)
+            if (checkpoint != lapanalyzegroup)
             {
-                lapanalyze.Add(i);
+                lapanalyze.Add(checkpoint);
             }
             
         }
@@ -88,14 +88,14 @@ public class QuickAIControl : MonoBehaviour
     {
         // The group's own Transform is skipped here too. Child order in the hierarchy sets the
         // waypoint sequence.
-        var p = pathgroup.GetComponentsInChildren<Transform>();
+        var waypoints = pathgroup.GetComponentsInChildren<Transform>();
         path = new List<Transform>();
                
-        foreach (var i in p)
+        foreach (var waypoint in waypoints)
         {
-            if (i != pathgroup)
+            if (waypoint != pathgroup)
             {
-                path.Add(i);
+                path.Add(waypoint);
             }
             
         }
@@ -411,14 +411,14 @@ public class QuickAIControl : MonoBehaviour
         handbrake = valueHB;
 
         car.Move(accel, h, handbrake);
-        float angReset = transform.localEulerAngles.z;
+        float zRot = transform.localEulerAngles.z;
         // localEulerAngles.z is in [0, 360). It is mapped to (-180, 180], so 350 becomes -10 and
         // roll and pitch can be compared with 85.
-        angReset = angReset > 180 ? angReset - 360 : angReset;
+        zRot = zRot > 180 ? zRot - 360 : zRot;
 
-        float angReset2 = transform.localEulerAngles.x;
-        angReset2 = angReset2 > 180 ? angReset2 - 360 : angReset2;
-        if(transform.position.y< -5 || (int)Mathf.Abs(angReset) > 85 || (int)Mathf.Abs(angReset2) >85)
+        float xRot = transform.localEulerAngles.x;
+        xRot = xRot > 180 ? xRot - 360 : xRot;
+        if(transform.position.y< -5 || (int)Mathf.Abs(zRot) > 85 || (int)Mathf.Abs(xRot) >85)
         {
             Respawn();
         }
