@@ -246,13 +246,13 @@ public class MultiplayerUserControl : MonoBehaviour {
 		float zVal = transform.localEulerAngles.z;
 		
 		zVal = zVal>180?zVal-360:zVal;
-		float zVal1 = transform.localEulerAngles.x;
+		float xVal = transform.localEulerAngles.x;
 		
-		zVal1 = zVal1>180?zVal1-360:zVal1;
+		xVal = xVal>180?xVal-360:xVal;
 		
 		// Falling under y -5 or rolling or pitching beyond 30 degrees counts as a crash;
 		// norespwan makes sure only one respawn is queued per crash.
-		if(transform.position.y<-5 || (int)Mathf.Abs(zVal) > 30 || (int)Mathf.Abs(zVal1) > 30){
+		if(transform.position.y<-5 || (int)Mathf.Abs(zVal) > 30 || (int)Mathf.Abs(xVal) > 30){
 			
 			if(!norespwan){
 				Invoke("Respawn", 2);

@@ -261,14 +261,14 @@ public class QuickUserControl : MonoBehaviour
 
 
 
-        float zAngle1 = transform.localEulerAngles.z;
-        zAngle1 = (zAngle1 > 180) ? zAngle1 - 360 : zAngle1;
+        float zAngle = transform.localEulerAngles.z;
+        zAngle = (zAngle > 180) ? zAngle - 360 : zAngle;
 
-        float rZAngle = transform.localEulerAngles.x;
-        rZAngle = (rZAngle > 180) ? rZAngle - 360 : rZAngle;
+        float xAngle = transform.localEulerAngles.x;
+        xAngle = (xAngle > 180) ? xAngle - 360 : xAngle;
 
         // Falling below y = -5 or rolling or pitching past 30 degrees counts as a wreck.
-        if (transform.position.y < -5 || (int)Mathf.Abs(zAngle1) > 30 || (int)Mathf.Abs(rZAngle) > 30)
+        if (transform.position.y < -5 || (int)Mathf.Abs(zAngle) > 30 || (int)Mathf.Abs(xAngle) > 30)
         {
             // norespwan makes sure only one Respawn is scheduled per wreck.
             if (!norespwan)
@@ -300,12 +300,12 @@ public class QuickUserControl : MonoBehaviour
         // last waypoint in the list.
         if (nextWrongTrack != 0)
         {
-            transform.position = wrongDir[(nextWrongTrack - 1)].position;
+            transform.position = wrongDir[nextWrongTrack - 1].position;
             transform.LookAt(wrongDir[nextWrongTrack]);
         }
         else
         {
-            transform.position = wrongDir[(wrongDir.Count - 1)].position;
+            transform.position = wrongDir[wrongDir.Count - 1].position;
             transform.LookAt(wrongDir[nextWrongTrack]);
         }
     }
@@ -321,7 +321,7 @@ public class QuickUserControl : MonoBehaviour
             {
                 nextrackpos = nextrackpos + 1;
                 nextrackposfake = nextrackposfake + 1;
-                if (nextrackpos > (lapanalyze.Count - 1))
+                if (nextrackpos > lapanalyze.Count - 1)
                 {
                     nextrackpos = 0;
                 }
@@ -334,7 +334,7 @@ public class QuickUserControl : MonoBehaviour
         if (Vector3.Distance(transform.position, wrongDir[nextWrongTrack].position) < 10)
         {
             nextWrongTrack = nextWrongTrack + 1;
-            if (nextWrongTrack > (wrongDir.Count - 1))
+            if (nextWrongTrack > wrongDir.Count - 1)
             {
                 nextWrongTrack = 0;
             }
@@ -359,7 +359,7 @@ public class QuickUserControl : MonoBehaviour
         {
             nextrackpos = 1;
             lap_count = lap_count + 1;
-            lap_Text.text = string.Empty + (lap_count - 1) + "/" + (raceManager.max_lap - 1);
+            lap_Text.text = "" + (lap_count - 1) + "/" + (raceManager.max_lap - 1);
 
             if (lap_count >= raceManager.max_lap)
             {
