@@ -166,7 +166,7 @@ public class CarCustomScript : MonoBehaviour {
         // Shown speed, truncated: speed 30 shows 100.
         carcurrspeed = (int)Mathf.Abs((speed * 10) / 3);
         if (!AIcar) {
-            speedText.text = string.Empty + carcurrspeed;
+            speedText.text = "" + carcurrspeed;
         }
     }
     /// <summary>

@@ -47,7 +47,7 @@ public class DualRaceManager : MonoBehaviour {  //dual race manager class for ma
     void prizeMoneyMethod()
     {
         // For example, Level_Count 2 shows 2000.
-        prizeMoneyFirstText.text = string.Empty + Level_Count * 1000; //setting text for winning money
+        prizeMoneyFirstText.text = "" + Level_Count * 1000; //setting text for winning money
     }
     public void GetCarValue(int i) // playerCar customization method
     {
@@ -254,11 +254,11 @@ public class DualRaceManager : MonoBehaviour {  //dual race manager class for ma
         // win and 3000 after.
         if (levelstatus >= 4)
         {
-            prizeMoneyText.text = string.Empty + 3 * (Level_Count * 500);
+            prizeMoneyText.text = "" + 3 * (Level_Count * 500);
         }
         else
         {
-            prizeMoneyText.text = string.Empty + 3 * (Level_Count * 1000);
+            prizeMoneyText.text = "" + 3 * (Level_Count * 1000);
         }
         if (rankNum == 1) //winning
         {

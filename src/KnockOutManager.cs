@@ -41,7 +41,7 @@ public class KnockOutManager : MonoBehaviour {
 
 	//KnockOutPlayers
 	public GameObject[] knockoutcar;
-	int c=0;
+	int laggards=0;
 	int knockCar=0;
 	void Start () {
 		Time.timeScale = 1;
@@ -248,13 +248,13 @@ public class KnockOutManager : MonoBehaviour {
 				// Only the first max_player slots are checked, so the array must be kept packed
 				// with the remaining cars at the front.
 				if (knockoutcar [i].GetComponent<Knockouthelper>().lapCount < lapnum) {
-					c++;
+					laggards++;
 
-					if (c == 1)
+					if (laggards == 1)
 						knockCar = i;
 				}
 			}
-		if (c == 1) {
+		if (laggards == 1) {
 
 			// Shrinking max_player first leaves the loop bound below at the new count, so the loop
 			// copies slots knockCar+1..old count down by one.
@@ -283,13 +283,13 @@ public class KnockOutManager : MonoBehaviour {
 					knockoutcar[i]=knockoutcar[i+1];
 				}
 			}
-			// c and knockCar are fields, so they must be cleared on every path or the next lap's
-			// count would start from the old value.
-			c=0;
+			// laggards and knockCar are fields, so they must be cleared on every path or the next
+			// lap's count would start from the old value.
+			laggards=0;
 			knockCar=0;
 
 				} else {
-			c=0;
+			laggards=0;
 			knockCar=0;
 		}
 	}

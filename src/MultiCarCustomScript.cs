@@ -212,7 +212,7 @@ public class MultiCarCustomScript : MonoBehaviour {
 		}
 
 		//carcontrol
-		float f = speed;
+		float tempSpeed = speed;
 		Transform directionalWheel = wheelTransform[4].transform;
 		Quaternion handleDirection;
 		// Front wheels turn at half the steering value, clamped to 30 degrees; the hand turns the
@@ -224,10 +224,10 @@ public class MultiCarCustomScript : MonoBehaviour {
         hand.transform.localRotation= Quaternion.Euler(new Vector3(0, 0, -Mathf.Clamp(steering * steeringSensitivity, -45, 45)));
 
         //turning circle
-        if (f!=0)
+        if (tempSpeed!=0)
         {
             rotation = steering * steeringSensitivity;
-            if(f<0)
+            if(tempSpeed<0)
             {
                 // Reversing flips the turn direction like a real car.
                 rotation = -rotation;
@@ -236,14 +236,14 @@ public class MultiCarCustomScript : MonoBehaviour {
 		//horiz rotation for wheel
 		for (int i=0;i<4;i++)
 		{
-			wheelTransform[i].transform.Rotate(3*f, 0, 0); //3 is for wheel rotation
+			wheelTransform[i].transform.Rotate(3*tempSpeed, 0, 0); //3 is for wheel rotation
 		}
 
 		// Speed is in units per second; Translate moves it per frame.
-		f=f*Time.deltaTime;
+		tempSpeed=tempSpeed*Time.deltaTime;
 		rotation = rotation * Time.deltaTime;
 		
-		transform.Translate(0, 0, f);
+		transform.Translate(0, 0, tempSpeed);
 		transform.Rotate(0, rotation, 0);
 
 

@@ -49,53 +49,53 @@ public class MultiplayerCar : MonoBehaviour
 	}
 
 	/// <summary>
-	/// v is the car model and c the colour; each model uses six textures, so model 2 colour 1 reads
-	/// texMain[13].
+	/// carType is the car model and color the colour; each model uses six textures, so model 2
+	/// colour 1 reads texMain[13].
 	/// </summary>
-	public void carseletion(int v, int c)
+	public void carseletion(int carType, int color)
 	{
-		carstype [v].SetActive (true);
-		switch(v)
+		carstype [carType].SetActive (true);
+		switch(carType)
         {
 		case 0:
 			// Writes to sharedMaterial, so every renderer using that material gets the new
 			// texture.
-			carstype [v].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [c];
+			carstype [carType].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [color];
 			for(int i=0;i<6;i++)
 			{
 				WheelTransform[i]=DodgeWheel[i];
 			}
 			break;
 		case 1:
-			carstype [v].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [6 + c];
+			carstype [carType].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [6 + color];
 			for(int i=0;i<6;i++)
 			{
 				WheelTransform[i]=MustangWheel[i];
 			}
 			break;
 		case 2:
-			carstype [v].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [12 + c];
+			carstype [carType].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [12 + color];
 			for(int i=0;i<6;i++)
 			{
 				WheelTransform[i]=CamaroWheel[i];
 			}
 			break;
 		case 3:
-			carstype [v].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [18 + c];
+			carstype [carType].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [18 + color];
 			for(int i=0;i<6;i++)
 			{
 				WheelTransform[i]=LambWheel[i];
 			}
 			break;
 		case 4:
-			carstype [v].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [24 + c];
+			carstype [carType].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [24 + color];
 			for(int i=0;i<6;i++)
 			{
 				WheelTransform[i]=BuggatiWheel[i];
 			}
 			break;
 		default:
-			carstype [v].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [ c];
+			carstype [carType].transform.FindChild ("body").GetComponent<Renderer> ().sharedMaterial.mainTexture = texMain [ color];
 			for(int i=0;i<6;i++)
 			{
 				WheelTransform[i]=DodgeWheel[i];

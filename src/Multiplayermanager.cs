@@ -268,10 +268,10 @@ public class Multiplayermanager : MonoBehaviour,RealTimeMultiplayerListener {
 			if (data.Length < 7) {
 				return;
 			}
-			int data1 = BitConverter.ToInt16(data,1);
-			int data2 = BitConverter.ToInt16(data,5);
+			int carType = BitConverter.ToInt16(data,1);
+			int carColor = BitConverter.ToInt16(data,5);
 
-			multi_car.carseletion(data1,data2);
+			multi_car.carseletion(carType,carColor);
 		}
 		
 		if (messageType == 'P') {

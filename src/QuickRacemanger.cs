@@ -278,7 +278,7 @@ public class QuickRacemanger : MonoBehaviour {
         // Finishers call this in the order they cross, so rank doubles as their place; index i is
         // the finisher's PlayerID.
         rank++;
-        ranking[(rank - 1)] = playersname[i];
+        ranking[rank - 1] = playersname[i];
 
         // PlayerID 0 is the player, so only their finish opens the leaderboard and pays coins.
         if (i == 0) {

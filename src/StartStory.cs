@@ -7,7 +7,7 @@ public class StartStory : MonoBehaviour {
 		// The story flag makes sure only the first StoryLine object to enter starts it.
 		if (other.gameObject.GetComponent<StoryLine>() && !story) {
 			story = true;
-			other.gameObject.GetComponent<StoryLine> ().starttttt ();		
+			other.gameObject.GetComponent<StoryLine> ().TriggerStory ();		
 		}
 	}
 }

@@ -43,7 +43,7 @@ public class StoryLine : MonoBehaviour {
 		StopCoroutine("count");
 		StartCoroutine("count2");
 	}
-	public void starttttt()
+	public void TriggerStory()
 	{
 		StartCoroutine("count1");
 		musicSlow = true;
