@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The build issue's jobs: each component run as a scene holds it, through the engine's frames.</summary>
+/// <summary>Each component run as a scene holds it, through the engine's frames.</summary>
 public class EngineJobsTests
 {
 	public EngineJobsTests() => Engine.Reset();

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Issue 4's knockout and dual levels, played through the runner's scenes and commands.</summary>
+/// <summary>The knockout and dual levels, played through the runner's scenes and commands.</summary>
 public class KnockoutDualTests
 {
 	static int Pref(string key) => PlayerPrefs.GetInt(key);
@@ -58,7 +58,7 @@ public class KnockoutDualTests
 		for (int i = 0; i < 6; i++) Get<Knockouthelper>(cars[i]).lapCount = laps[i];
 	}
 
-	// Job 2: knockout level 3 from the map, driven by the README's steering.
+	// Knockout level 3 from the map, driven by the README's steering.
 	[Fact]
 	public void Level3KnocksOutTheLastCarEachLapAndPaysThePlayerByTheLapsDone()
 	{
@@ -84,7 +84,7 @@ public class KnockoutDualTests
 		Assert.Equal("Menu", Application.loadedLevelName);
 	}
 
-	// Job 3: dual level 4 from the map, won by the README's steering.
+	// Dual level 4 from the map, won by the README's steering.
 	[Fact]
 	public void Level4DualWonPaysThreeTimesTheLevelAndUnlocksLevel5()
 	{

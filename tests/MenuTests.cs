@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Issue 3's jobs: scene 0's start and the menu scene, played through the runner's scenes and commands.</summary>
+/// <summary>Scene 0's start and the menu scene, played through the runner's scenes and commands.</summary>
 public class MenuTests
 {
 	static readonly string[] cars = { "Dodge", "Mustang", "Camaro", "Lamb", "Buggati" };
@@ -52,7 +52,7 @@ public class MenuTests
 		return screens.ToString();
 	}
 
-	// Job 1: start.
+	// Start.
 	[Fact]
 	public void NewGameStoresFirstRunValuesAndOpensTheTutorial_ThenTheMenuOnceItIsDone() => WithPrefsFile(() =>
 	{
@@ -111,7 +111,7 @@ public class MenuTests
 		Assert.Equal(Value("HandlingBGSlider"), Value("HandlingSlider"));
 	}
 
-	// Job 2: sound.
+	// Sound.
 	[Fact]
 	public void SoundButtonMutesAllAudioAndTheChoiceHoldsAtTheNextStart() => WithPrefsFile(() =>
 	{
@@ -124,7 +124,7 @@ public class MenuTests
 		Assert.Equal((0, false, "SoundOn"), (PlayerPrefs.GetInt("Sound"), AudioListener.pause, Sprite("SoundButton")));
 	});
 
-	// Job 3: graphics.
+	// Graphics.
 	[Fact]
 	public void GraphicSettingStepsThroughThreeChoicesAndTheNextSceneAppliesIt()
 	{
@@ -139,7 +139,7 @@ public class MenuTests
 		Assert.Equal((0, "GraphicLow"), (PlayerPrefs.GetInt("graphic"), Sprite("GraphicSetting")));
 	}
 
-	// Job 4: the story map.
+	// The story map.
 	[Fact]
 	public void StoryMapOpensAndClosesAndAPinchScalesItBetweenOneAndTwo()
 	{
@@ -188,7 +188,7 @@ public class MenuTests
 		Assert.Equal(new[] { panel }, new[] { "MainMenu", "MapArea" }.Where(Shown));
 	}
 
-	// Job 5: a story level, its garage, its race.
+	// A story level, its garage, its race.
 	[Theory]
 	[InlineData(1, 0, "Level1")]
 	[InlineData(8, 1, "Level8")]
@@ -215,7 +215,7 @@ public class MenuTests
 		Assert.Equal(new[] { panel, "MenuCamera" }, new[] { "MainMenu", "MapArea", "QuickPanel", "GarageMenu", "MenuCamera", "GarageCamera" }.Where(Shown));
 	}
 
-	// Job 6: quick races.
+	// Quick races.
 	[Fact]
 	public void LockedQuickRacesShowTheLockAndDoNothing_EasyGoesToItsRace()
 	{
@@ -246,7 +246,7 @@ public class MenuTests
 		Asked(index, scene);
 	}
 
-	// Job 7: the garage.
+	// The garage.
 	[Fact]
 	public void GarageShowsStatsAndPricesAndPaysUpgradesFromCoins()
 	{
@@ -313,7 +313,7 @@ public class MenuTests
 		Assert.Equal("", Play.Output.ToString());
 	}
 
-	// Job 8: Google Play.
+	// Google Play.
 	[Fact]
 	public void MenuStartSignsInAndReportsCoinsAndAchievements_TheButtonsShowTheScreens()
 	{
@@ -355,7 +355,7 @@ public class MenuTests
 		finally { Environment.SetEnvironmentVariable("PLAYER_NAME", null); }
 	}
 
-	// Job 9: the tutorial again, and quitting.
+	// The tutorial again, and quitting.
 	[Fact]
 	public void TutorialButtonAsksForTheTutorialAndQuitEndsTheRun()
 	{

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 6: scene 23 played by two copies over the Play Games stand-in's room, each test on a
+/// Scene 23 played by two copies over the Play Games stand-in's room, each test on a
 /// ROOM_PORT of its own. This process is Ann's copy; Bob's is a runner process fed commands.
 /// </summary>
 public class MultiplayerTests : IDisposable

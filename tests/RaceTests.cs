@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Issue 4's race levels and quick races, played through the runner's scenes and commands.</summary>
+/// <summary>The race levels and quick races, played through the runner's scenes and commands.</summary>
 public class RaceTests
 {
 	static string[] Places() => Enumerable.Range(1, 6).Select(i => Text("Place" + i)).ToArray();
@@ -30,7 +30,7 @@ public class RaceTests
 		Assert.True(done(), "not within " + seconds + " s");
 	}
 
-	// Job 1: a story race from the map, finished third by the README's steering.
+	// A story race from the map, finished third by the README's steering.
 	[Fact]
 	public void Level1FromTheMapCountsDownLapsAndFinishesThirdUnlockingLevel2()
 	{
@@ -69,7 +69,7 @@ public class RaceTests
 		Assert.True(Shown("MapArea"));
 	}
 
-	// Job 4: a quick race from the menu's quick race panel and the garage.
+	// A quick race from the menu's quick race panel and the garage.
 	[Fact]
 	public void QuickEasyFromTheGarageRacesTheChosenBodyPaysThirdAndHandsTheCarToItsAi()
 	{

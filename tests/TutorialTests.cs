@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Play;
 
-/// <summary>Issue 5's jobs: the tutorial over its first race, and the story cut-scene, from a new game through the runner.</summary>
+/// <summary>The tutorial over its first race, and the story cut-scene, from a new game through the runner.</summary>
 public class TutorialTests
 {
 	static GameObject[] Cars => Engine.Objects.Where(o => o.GetComponent<CarCustomScript>() != null).ToArray();
@@ -25,7 +25,7 @@ public class TutorialTests
 		return Time.realtimeSinceStartup - start;
 	}
 
-	// Job 1: the tutorial, then its race until the AI takes the player's car over.
+	// The tutorial, then its race until the AI takes the player's car over.
 	[Fact]
 	public void TutorialTeachesCameraAndTiltThenTheRaceHandsThePlayersCarToTheAi()
 	{
@@ -58,7 +58,7 @@ public class TutorialTests
 		Assert.InRange(Vector3.Distance(player.transform.position, Obj("FinishwithAI").transform.position), 0, 8);
 	}
 
-	// Job 2: the story, from the StartStory trigger to the menu.
+	// The story, from the StartStory trigger to the menu.
 	[Fact]
 	public void StoryRunsInItsTimedOrderThenStoresTheTutorialDoneAndTheNextStartOpensTheMenu()
 	{
